@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class TileSprite : MonoBehaviour
+{
+	static public TileSprite instance;
+	public Sprite[] sprites;
+
+	void Awake()
+	{
+		instance = this;
+	}
+}
