@@ -737,7 +737,7 @@ public class MjScoring : MBehaviour {
 		}
 		else
 		{
-			if(MjGameControl.GameMode == GameMode.FreeMatch)
+			if(MjGameControl.GameMode == GameMode.SinglePlayer)
 			{
 				this.nextButton.SetActive(true);
 			}

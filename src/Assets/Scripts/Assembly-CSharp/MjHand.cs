@@ -33,6 +33,7 @@ public class MjHand : MBehaviour {
 	[NonSerialized]
 	public bool started;
 	int handStart;
+	int poolIdx;
 	Vector3[] tilePos;
 	Vector3 gfxPos;
 
@@ -470,7 +471,7 @@ public class MjHand : MBehaviour {
 	//========================================
 
 	public void GiveDiscardTurn () {
-		if(MjGameControl.GameMode != MjPlayMode.single) {
+		if(MjGameControl.GameMode != GameMode.SinglePlayer) {
 			if(reached == 2) {
 				MjGameControl.instance.SendThrow((int)tiles[16]);
 				discardTurn = false;
@@ -749,7 +750,7 @@ public class MjHand : MBehaviour {
 	}
 	
 	void FillHand (int end=17) {
-		if(MjGameControl.GameMode != MjPlayMode.single) {
+		if(MjGameControl.GameMode != GameMode.SinglePlayer) {
 			for(int i=handStart; i<end; i++) {
 				if(tiles[i] == 0) {
 					tiles[i] = (MjTile) fetchTile();
@@ -883,7 +884,7 @@ public class MjHand : MBehaviour {
 		
 		clicked = true;
 		
-		if(MjGameControl.GameMode == MjPlayMode.single) {
+		if(MjGameControl.GameMode == GameMode.SinglePlayer) {
 			playDiscardTile(idx);
 			StartCoroutine(discardSequence(idx));
 		} else {
@@ -1183,7 +1184,7 @@ public class MjHand : MBehaviour {
 	//==============================
 	
 	public Coroutine Meld (MjTile tile, int meldType) {
-		if(MjGameControl.GameMode == MjPlayMode.single) {
+		if(MjGameControl.GameMode == GameMode.SinglePlayer) {
 			return StartCoroutine(MeldSequence(tile, meldType));
 		}
 		return StartCoroutine(MeldSequenceMulti(tile, meldType));
@@ -1655,7 +1656,7 @@ public class MjHand : MBehaviour {
 		}
 
 		if(seat == 0) {
-			if(MjGameControl.GameMode != MjPlayMode.single) {
+			if(MjGameControl.GameMode != GameMode.SinglePlayer) {
 				ai = new MjAI(tiles, handStart, 1, 0);
 				ai.Analyze();
 			}

@@ -1,0 +1,3 @@
+public delegate void GenericTrigger();
+
+public delegate void GenericCallback<T>(T value);
