@@ -49,6 +49,7 @@ public class P5UI_210_Mall : MonoBehaviour
     void Start ()
     {
         Init();
+        ZalladexIAP.IapController.onTransactionCompleted = OnTransactionCompleted;
         SystemSettings.SettingData.instance.onLanguageUpdate += RefreshList;
              
     }

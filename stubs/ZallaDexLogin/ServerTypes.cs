@@ -1,0 +1,100 @@
+// Stand-in for the game server's data and query types (ZallaDexLogin), as GameServer keeps and answers them.
+using System;
+
+namespace ZallaDexLogin
+{
+	public class PlayerInfo
+	{
+		public string nick, title, pid, googleID, fbID;
+		public bool canCheckin;
+		public int checkinRewardO;
+	}
+
+	public class ExchangeRate
+	{
+		public string from, to, remarks;
+		public int pay, receive;
+	}
+
+	public class BuildInfo
+	{
+		public int id, rank, upgrade;
+		public string type;
+		public DateTime cooldown;
+	}
+
+	public class Trophy
+	{
+		public string TrophyName;
+		public bool achieved, collected;
+	}
+
+	public class Mail
+	{
+		public bool isRead;
+	}
+
+	public class Mission
+	{
+		public int missionID, complete, count, coin, xp;
+		public string mName;
+	}
+
+	public class Ranking
+	{
+		public int rank;
+		public string nick;
+		public long score;
+	}
+
+	public enum StatsAction { spend }
+	public enum ItemAction { buy, use }
+	public enum BuildAction { upgrade, complete, collect }
+
+	public class StatsQuery
+	{
+		public StatsAction action;
+		public string key;
+		public int amount;
+
+		public StatsQuery(StatsAction action, string key, int amount)
+		{
+			this.action = action;
+			this.key = key;
+			this.amount = amount;
+		}
+	}
+
+	public class ItemQuery
+	{
+		public ItemAction action;
+		public string item;
+		public int count;
+
+		public ItemQuery(ItemAction action, string item, int count)
+		{
+			this.action = action;
+			this.item = item;
+			this.count = count;
+		}
+	}
+
+	public class BuildQuery
+	{
+		public BuildAction action;
+		public int id, value;
+		public string type;
+
+		public BuildQuery(BuildAction action, int id, int value) : this(action, id, null, value)
+		{
+		}
+
+		public BuildQuery(BuildAction action, int id, string type, int value)
+		{
+			this.action = action;
+			this.id = id;
+			this.type = type;
+			this.value = value;
+		}
+	}
+}

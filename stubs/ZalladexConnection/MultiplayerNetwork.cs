@@ -1,0 +1,85 @@
+// Stand-in for the multiplayer game server's connection (ZalladexConnection): joining answers a room id, what
+// the client sends is kept as JSON text in `sent`, and the events the host feeds in reach the registered
+// receiver. The server's own game logic is not rebuilt.
+using System.Collections.Generic;
+using System.Text.Encodings.Web;
+using System.Text.Json;
+using SimpleJSON;
+
+namespace ZalladexConnection
+{
+	public class TcpFormPlain
+	{
+		public Dictionary<string, object> fields = new Dictionary<string, object>();
+
+		public void AddField(string key, string value)
+		{
+			fields[key] = value;
+		}
+
+		public void AddField(string key, int value)
+		{
+			fields[key] = value;
+		}
+
+		public override string ToString()
+		{
+			return JsonSerializer.Serialize(fields, new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping });
+		}
+	}
+
+	public class MultiplayerNetwork
+	{
+		static MultiplayerNetwork single;
+		static GenericCallback<JSONClass> receiver;
+		public List<string> sent = new List<string>();
+		public int room;
+		int rooms;
+
+		public static MultiplayerNetwork instance
+		{
+			get { return single ?? (single = new MultiplayerNetwork()); }
+		}
+
+		public static void RegisterEventReceiver(GenericCallback<JSONClass> callback)
+		{
+			receiver = callback;
+		}
+
+		// Host side: the server sends this event to the client
+		public static void Feed(string json)
+		{
+			if (receiver != null)
+				receiver(JSONNode.Parse(json) as JSONClass);
+		}
+
+		public void JoinCreateRoom(GenericCallback<int> callback, int mode)
+		{
+			TcpFormPlain form = new TcpFormPlain();
+			form.AddField("evnt", "join");
+			form.AddField("mode", mode);
+			Query(form);
+			room = ++rooms;
+			callback(room);
+		}
+
+		public void QuickMsg(string evnt, string msg)
+		{
+			TcpFormPlain form = new TcpFormPlain();
+			form.AddField("evnt", evnt);
+			form.AddField("msg", msg);
+			Query(form);
+		}
+
+		public void Query(TcpFormPlain form)
+		{
+			sent.Add(form.ToString());
+		}
+
+		public void Disconnect()
+		{
+			room = 0;
+			receiver = null;
+		}
+	}
+}
