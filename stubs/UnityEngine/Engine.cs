@@ -18,6 +18,7 @@ namespace UnityEngine
 		internal static List<Invocation> invokes = new List<Invocation>();
 		internal static Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
 		internal static double clock;
+		internal static int frame;
 		static Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 		internal static bool dirty;
 		static bool inStep;
@@ -27,6 +28,7 @@ namespace UnityEngine
 		public static void Step(float dt)
 		{
 			inStep = true;
+			frame++;
 			Time.unscaledDeltaTime = dt;
 			Time.deltaTime = dt * Time.timeScale;
 			Time.time += Time.deltaTime;
@@ -127,6 +129,7 @@ namespace UnityEngine
 			Time.unscaledDeltaTime = 0f;
 			Time.frameCount = 0;
 			clock = 0;
+			frame = 0;
 			touchCount = 0;
 			pendingLevel = -1;
 		}

@@ -94,6 +94,7 @@ namespace UnityEngine
 		internal IEnumerator routine;
 		internal object wait;
 		internal double until;
+		internal int frame;
 		internal bool done, stopped;
 
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine)
@@ -106,6 +107,8 @@ namespace UnityEngine
 		{
 			get
 			{
+				if (frame == EngineHost.frame)
+					return false;
 				if (wait is Coroutine c)
 					return c.done;
 				if (wait is WaitForSeconds)
@@ -114,7 +117,7 @@ namespace UnityEngine
 			}
 		}
 
-		// Runs the routine to its next yield and notes what it waits for
+		// Runs the routine to its next yield and notes what it waits for (never before the next frame)
 		internal void Advance()
 		{
 			object y;
@@ -138,6 +141,7 @@ namespace UnityEngine
 			else if (y is WaitForSeconds w)
 				until = EngineHost.clock + w.seconds;
 			wait = y;
+			frame = EngineHost.frame;
 		}
 	}
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 // One decomposition of the concealed tiles: sets (Length 3) and the pair (Length 2)
 public class MjAiSet : List<MjTile[]>
@@ -25,6 +26,7 @@ public class MjAI
 	int[] c, held = new int[34];
 	List<MjTile>[] byFace = new List<MjTile>[34];
 	List<int> stack = new List<int>(), best = new List<int>(), order = new List<int>();
+	Dictionary<int, int[]> memo = new Dictionary<int, int[]>();
 
 	public MjAI(MjTile[] tiles, int handStart, int aimode, int aggressive)
 	{
@@ -36,11 +38,10 @@ public class MjAI
 	public void Analyze()
 	{
 		Fill(0);
+		combo.Add(BestGroups());
 		if (n % 3 == 0) return;
 		for (int i = 0; i < 34; i++) held[i] = c[i];
 		for (int i = 0; i < handStart; i++) if (tiles[i] != 0) held[tiles[i].face]++;
-		Shanten();
-		combo.Add(Groups(best));
 		if (n % 3 == 1)
 		{
 			List<int> w = Waits();
@@ -64,6 +65,7 @@ public class MjAI
 					callingFace[f] = w;
 					reachDiscard.Add(TileOf(f));
 				}
+				else sh = 1;
 			}
 			if (skill >= 3)
 			{
@@ -96,8 +98,7 @@ public class MjAI
 		for (int i = 0; i < 5; i++) m[i] = new List<MjTile[]>();
 		Fill(tile);
 		for (int f = 0; f < 34; f++) if (c[f] >= 2) m[c[f] >= 3 ? 0 : 1].Add(byFace[f].ToArray());
-		Shanten();
-		foreach (MjTile[] g in Groups(best))
+		foreach (MjTile[] g in BestGroups())
 		{
 			if (g.Length != 2 || g[0].face == g[1].face) continue;
 			int f = g[0].face;
@@ -235,7 +236,7 @@ public class MjAI
 			return true;
 		}
 		bool ok = false;
-		for (int k = 0; k < 2 && !(ok && !all); k++)
+		for (int k = 1; k >= 0 && !(ok && !all); k--)
 		{
 			if (!Fits(k, i)) continue;
 			Take(k, i, -1);
@@ -245,15 +246,69 @@ public class MjAI
 		return ok;
 	}
 
-	// Tiles short of a win (-1 = a win); best holds the groups found
+	// Tiles short of a win (-1 = a win), from the per-suit tables
 	int Shanten()
+	{
+		int[] acc = new int[12];
+		for (int i = 1; i < 12; i++) acc[i] = -1;
+		for (int g = 0; g < 4; g++)
+		{
+			int[] tb = Table(c.Skip(g * 9).Take(g < 3 ? 9 : 7).ToArray(), g < 3), m = new int[12];
+			for (int i = 0; i < 12; i++) m[i] = -1;
+			for (int a = 0; a < 12; a++)
+				for (int b = 0; b < 12; b++)
+				{
+					int k = a / 2 * 2 + b / 2 * 2 + a % 2 + b % 2;
+					if (acc[a] >= 0 && tb[b] >= 0 && k < 12 && a % 2 + b % 2 < 2) m[k] = Math.Max(m[k], acc[a] + tb[b]);
+				}
+			acc = m;
+		}
+		int v = 0;
+		for (int i = 0; i < 12; i++) if (acc[i] >= 0) v = Math.Max(v, i / 2 * 2 + Math.Min(acc[i], need - i / 2) + i % 2);
+		return 2 * need - v;
+	}
+
+	// For one suit's counts (honours: runs false), the most partial sets for each (sets, head pair) at s*2+p; -1 none
+	int[] Table(int[] v, bool runs)
+	{
+		int key = 0, i = -1;
+		for (int j = v.Length - 1; j >= 0; j--)
+		{
+			key = key * 5 + v[j];
+			if (v[j] > 0) i = j;
+		}
+		key = key * 2 + (runs ? 1 : 0);
+		int[] res;
+		if (memo.TryGetValue(key, out res)) return res;
+		res = new int[12];
+		for (int j = 1; j < 12; j++) res[j] = -1;
+		for (int j = 0; j < 7 && i >= 0; j++)
+		{
+			int[] s = shape[j < 3 ? j : j - 1];
+			int last = s[s.Length - 1];
+			if (last == 0 ? v[i] < s.Length : !runs || i + last > 8 || s.Any(o => v[i + o] == 0)) continue;
+			foreach (int o in s) v[i + o]--;
+			int[] sub = Table(v, runs);
+			foreach (int o in s) v[i + o]++;
+			for (int a = 0; a < 12; a++)
+			{
+				int k = a + (s.Length == 3 ? 2 : 0) + (j == 2 ? 1 : 0);
+				if (sub[a] >= 0 && k < 12 && (j != 2 || a % 2 == 0)) res[k] = Math.Max(res[k], sub[a] + (j > 2 && j < 6 ? 1 : 0));
+			}
+		}
+		memo[key] = res;
+		return res;
+	}
+
+	// The groups of a best decomposition (Search), unused tiles as singles
+	List<MjTile[]> BestGroups()
 	{
 		int r = 0;
 		foreach (int x in c) r += x;
 		bestScore = -1;
 		stack.Clear();
 		Search(0, 0, 0, 0, r);
-		return 2 * need - bestScore / 32;
+		return Groups(best);
 	}
 
 	// Maximises 2*sets + partial sets (at most need in all) + head pair, then tiles grouped
