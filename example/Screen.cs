@@ -61,11 +61,13 @@ public static class Screen
 		return true;
 	}
 
+	// A component of the object answers OnClick or OnPress
 	static bool Tappable(GameObject go)
 	{
+		const BindingFlags own = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 		foreach (Component c in go.GetComponents<Component>())
 			for (System.Type t = c.GetType(); t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
-				if (t.GetMethod("OnClick", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) != null || t.GetMethod("OnPress", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) != null)
+				if (t.GetMethod("OnClick", own) != null || t.GetMethod("OnPress", own) != null)
 					return true;
 		return false;
 	}

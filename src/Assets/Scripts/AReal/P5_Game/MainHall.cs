@@ -61,6 +61,7 @@ public class MainHall : MBehaviour
         MainHall.extraStage = -1;
         MainHall.eStageDiff = -1;
         MainHall.godMode = false;
+        MjGameControl.GameMode = GameMode.SinglePlayer;
         OpenPanelButton.Open(null);
         MjHUD.instance.SetActive(false);
         MjGameControl.instance.StartGame();

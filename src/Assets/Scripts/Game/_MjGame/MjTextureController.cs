@@ -47,6 +47,11 @@ public class MjTextureController : MonoBehaviour {
 		instance = this;
 	}
 
+	void Start() {
+		SetWallpaper(MjSave.instance.wallpaper);
+		SetTile(MjSave.instance.tileback);
+	}
+
 	public void SetWallpaper(string key) {
 		if (key != null && wallpaperDict.ContainsKey(key)) {
 			if (key == "PICITD01" && TextLocalization.Language.text("evnt") == "xmas") {
