@@ -68,7 +68,7 @@ public class MjBank : MonoBehaviour {
         }
     }
 
-    private int GetBrIDX(int rank)
+    private static int GetBrIDX(int rank)
     {
         for (int i = 0; i < GameServer.BuildReq["array"].Count; i++)
         {
@@ -85,7 +85,7 @@ public class MjBank : MonoBehaviour {
         return new ItemCost(((string)GameServer.BuildReq["array"][idx]["currency"] == "gem" ? InGameCurrency.gem : InGameCurrency.coin), GameServer.BuildReq["array"][idx]["price"].AsInt);
     }
 
-    private int productionAt(int rank) {
+    public static int productionAt(int rank) {
         if(rank < 2) {
             return 20;
         }

@@ -424,6 +424,8 @@ public class MjGameControl : MBehaviour
       WinButton.action = delegate { Meld(6); };
       SelfWinButton.action = delegate { Reach(6); };
       ReachButton.action = delegate { Reach(7); };
+      coinUp = MainHall.cUp;
+      xpUp = MainHall.xUp;
 
       pNames.Clear();
       pNames.Add(MjSave.instance.playerName);
@@ -761,6 +763,7 @@ public class MjGameControl : MBehaviour
           winner = actionQueue[0]["player"].AsInt;
           if(winner >= 0)
             winner = pl(winner);
+          loser = -1;
           if(actionQueue[0]["loser"] != null)
             loser = pl(actionQueue[0]["loser"].AsInt);
           if (actionQueue[0]["chain"] != null)
