@@ -109,12 +109,13 @@ public static class Scene
 		EngineHost.RegisterPrefab("Tile/" + name, go);
 	}
 
-	static void GfxPrefab<T>(string name) where T : Component
+	static T GfxPrefab<T>(string name) where T : Component
 	{
 		GameObject go = new GameObject(name);
-		go.AddComponent<T>();
+		T t = go.AddComponent<T>();
 		go.AddComponent<SpriteRenderer>().sprite = Art(name);
 		EngineHost.RegisterPrefab("GFX/" + name, go);
+		return t;
 	}
 
 	static MjNameTag Tag(GameObject parent, string name, bool score)
@@ -188,7 +189,7 @@ public static class Scene
 		TilePrefab("facedown", tex.faceDown[0], false);
 		TilePrefab("facedownU", tex.faceDown[0], false);
 		TilePrefab("facedownLR", tex.faceDownH[0], false);
-		GfxPrefab<DiceRoll>("dice");
+		GfxPrefab<DiceRoll>("dice").faces = Arts("dice{0}", 6);
 		foreach (string g in new string[] { "win", "drawWin", "lose", "pong", "chow", "kong", "reach" })
 			GfxPrefab<GFX>(g);
 

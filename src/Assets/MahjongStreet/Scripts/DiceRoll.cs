@@ -6,6 +6,7 @@ public class DiceRoll : MBehaviour
 {
 	public bool isDone { get; private set; }
 	public int face { get; private set; }
+	public Sprite[] faces;	// the art of the sides 1..6, the one up shown when it settles
 
 	public void roll(Vector3 from)
 	{
@@ -23,6 +24,7 @@ public class DiceRoll : MBehaviour
 		}
 		transform.position = new Vector3(from.x, 0f, from.z);
 		face = Random.Range(1, 7);
+		GetComponent<SpriteRenderer>().sprite = faces[face - 1];
 		isDone = true;
 	}
 }
