@@ -214,6 +214,15 @@ public class GameTests
 			Assert.Equal(served + cases[i, 4], GameServer.playerStats["coin"].AsInt);
 		}
 
+		// a report the server does not take pays nothing and offers a resend, which pays once it goes through
+		int before = MjSave.instance.coin;
+		GameServer.offline = true;
+		sc.Setup(0, 2, 1, 0, new[] { concealed, 0, 0, 0, 0, 0 });
+		GameServer.offline = false;
+		Assert.Equal(before, MjSave.instance.coin);
+		Assert.True(Screen.Tap("Confirm/Window/OK"));
+		Assert.Equal(before + 24, MjSave.instance.coin);
+
 		// an ad after a quarter of the first 25 games: Chartboost for half of them, else AdMob
 		List<string> all = new List<string>();
 		for (int seed = 0; seed < 16; seed++)

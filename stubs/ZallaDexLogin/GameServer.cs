@@ -38,6 +38,8 @@ namespace ZallaDexLogin
 		}
 
 		public static PlayerInfo playerInfo;
+		// The server out of reach: battle reports answer an error (only a test sets it)
+		public static bool offline;
 		public static JSONNode playerStats, ItemList, Achieve, BuildReq;
 		public static ExchangeRate[] ExchangeRate;
 		public static BuildInfo[] BuildList;
@@ -122,9 +124,9 @@ namespace ZallaDexLogin
 		// Result keys as MjScoring writes them: winner (1 win, 2 self-drawn win), coin, point, xpUp
 		public static void reportBattle(JSONClass result, Action<string, string> callback)
 		{
-			if (result["coin"] == null || result["winner"] == null)
+			if (offline || result["coin"] == null || result["winner"] == null)
 			{
-				callback("incomplete report", null);
+				callback(offline ? "offline" : "incomplete report", null);
 				return;
 			}
 			int coin = Math.Max(result["coin"].AsInt, -Stat("coin"));
