@@ -7,39 +7,11 @@ using ZallaDexLogin;
 [Collection("Scene")]
 public class SaveTextTests
 {
-	static T Make<T>(string name, GameObject parent = null) where T : Component
-	{
-		GameObject go = new GameObject(name);
-		if (parent != null)
-			go.transform.parent = parent.transform;
-		return go.AddComponent<T>();
-	}
-
-	// A fresh account and save; a HUD showing coins and gems when withHud
-	static MjHUD Fresh(bool withHud)
-	{
-		EngineHost.Reset();
-		PlayerPrefs.DeleteAll();
-		GameServer.SignIn();
-		MjSave.Reset();
-		MjHUD.instance = null;
-		if (!withHud)
-			return null;
-		GameObject go = new GameObject("hud");
-		go.SetActive(false);
-		MjHUD hud = go.AddComponent<MjHUD>();
-		hud.background = new GameObject("bg");
-		hud.m_CoinValue = Make<UILabel>("coin", go);
-		hud.m_StoneValue = Make<UILabel>("gem", go);
-		hud.m_StoneValue2 = Make<UILabel>("gem2", go);
-		go.SetActive(true);
-		return hud;
-	}
-
 	[Fact]
 	public void PayEarnAndAffordEachCurrency()
 	{
-		MjHUD hud = Fresh(true);
+		Fresh.Scene();
+		MjHUD hud = MjHUD.instance;
 		MjSave save = MjSave.instance;
 		int coin = save.coin, gem = save.gem;
 		Assert.Equal(GameServer.playerStats["coin"].AsInt, coin);
@@ -66,7 +38,7 @@ public class SaveTextTests
 	[Fact]
 	public void FetchItemPicksOwnedBoostersAndDropsUsedUp()
 	{
-		Fresh(false);
+		Fresh.Scene();
 		string error = "none";
 		GameServer.itemQuery(new ItemQuery(ItemAction.buy, "ITE01", 1), (e, m) => error = e);
 		Assert.Null(error);
@@ -116,33 +88,17 @@ public class SaveTextTests
 	[Fact]
 	public void ConfirmationCallsBackOnceWithTheAnswer()
 	{
-		Fresh(false);
-		GameObject root = new GameObject("confirm");
-		root.SetActive(false);
-		ConfirmationWindow cw = root.AddComponent<ConfirmationWindow>();
-		cw.window = new GameObject("window");
-		cw.window.transform.parent = root.transform;
-		cw.message = Make<UILabel>("message", cw.window);
-		cw.cost = Make<UILabel>("cost", cw.window);
-		cw.okButton = new GameObject("ok");
-		cw.cancelButton = new GameObject("cancel");
-		cw.okButton.transform.parent = cw.cancelButton.transform.parent = cw.window.transform;
-		root.SetActive(true);
-
+		Fresh.Scene();
 		List<bool> answers = new List<bool>();
 		ConfirmationWindow.Create("buy?", new ItemCost(InGameCurrency.gem, 20), answers.Add);
-		Assert.True(cw.window.activeSelf && cw.cost.gameObject.activeSelf);
-		Assert.Equal("buy?", cw.message.text);
-		Assert.Equal("20 寶石", cw.cost.text);
-		cw.okButton.SendMessage("OnClick");
-		cw.okButton.SendMessage("OnClick");
+		Assert.Contains("Message=\"buy?\"  Cost=\"20 寶石\"", Screen.Show("Confirm"));
+		Assert.True(Screen.Tap("Confirm/Window/OK"));
+		Assert.False(Screen.Tap("Confirm/Window/OK"));
 		Assert.Equal(new List<bool> { true }, answers);
-		Assert.False(cw.window.activeSelf);
 
 		ConfirmationWindow.Create("quit?", answers.Add);
-		Assert.False(cw.cost.gameObject.activeSelf);
-		cw.cancelButton.SendMessage("OnClick");
-		cw.okButton.SendMessage("OnClick");
+		Assert.DoesNotContain("Cost=", Screen.Show("Confirm"));
+		Assert.True(Screen.Tap("Confirm/Window/Cancel"));
 		Assert.Equal(new List<bool> { true, false }, answers);
 	}
 }
