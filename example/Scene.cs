@@ -157,7 +157,7 @@ public static class Scene
 		return v;
 	}
 
-	public static void Build()
+	static void Build()
 	{
 		// Art: tile faces, wallpapers and tile backs, the desk
 		GameObject desk = Root("Desk");

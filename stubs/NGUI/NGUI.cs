@@ -74,7 +74,6 @@ public class UICenterOnChild : MonoBehaviour
 {
 	public delegate void OnCenterCallback(GameObject centeredObject);
 	public OnCenterCallback onCenter;
-	public GameObject centeredObject;
 
 	public void CenterOn(Transform target)
 	{
@@ -85,10 +84,9 @@ public class UICenterOnChild : MonoBehaviour
 			Vector3 p = target.localPosition;
 			view.MoveRelative(new Vector3(panel.clipOffset.x - p.x, panel.clipOffset.y - p.y, 0f));
 		}
-		centeredObject = target.gameObject;
 		if (onCenter != null)
 		{
-			onCenter(centeredObject);
+			onCenter(target.gameObject);
 		}
 	}
 }
@@ -97,7 +95,7 @@ public class UITextList : MonoBehaviour
 {
 	public UILabel textLabel;
 	public float scrollValue;
-	protected List<string> paragraphs = new List<string>();
+	List<string> paragraphs = new List<string>();
 
 	public void Add(string text)
 	{

@@ -8,21 +8,12 @@ namespace SimpleJSON
 {
 	public class JSONNode
 	{
-		public virtual JSONNode this[string key] { get { return null; } set { } }
-		public virtual JSONNode this[int index] { get { return null; } set { } }
+		public virtual JSONNode this[string key] { get { return null; } }
+		public virtual JSONNode this[int index] { get { return null; } }
 		public virtual int Count { get { return 0; } }
-		public virtual string Value { get { return ""; } set { } }
+		public virtual string Value { get { return ""; } }
 
-		public virtual void Add(string key, JSONNode item)
-		{
-		}
-
-		public void Add(JSONNode item)
-		{
-			Add(null, item);
-		}
-
-		// Stores a number or boolean written as JSON text.
+		// Stores a number written as JSON text.
 		protected virtual void SetRaw(string raw)
 		{
 		}
@@ -37,12 +28,6 @@ namespace SimpleJSON
 		{
 			get { float v; return float.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out v) ? v : 0f; }
 			set { SetRaw(value.ToString("R", CultureInfo.InvariantCulture)); }
-		}
-
-		public bool AsBool
-		{
-			get { bool v; return bool.TryParse(Value, out v) ? v : AsInt != 0; }
-			set { SetRaw(value ? "true" : "false"); }
 		}
 
 		public static JSONNode Parse(string json)
@@ -107,11 +92,6 @@ namespace SimpleJSON
 		{
 			return d == null ? null : d.Value;
 		}
-
-		public static implicit operator JSONNode(string s)
-		{
-			return new JSONData(s);
-		}
 	}
 
 	public class JSONClass : JSONNode
@@ -121,14 +101,13 @@ namespace SimpleJSON
 		public override JSONNode this[string key]
 		{
 			get { JSONNode n; return items.TryGetValue(key, out n) ? n : new JSONLazy(this, key); }
-			set { items[key] = value; }
 		}
 
 		public override int Count { get { return items.Count; } }
 
-		public override void Add(string key, JSONNode item)
+		public void Add(string key, JSONNode item)
 		{
-			items[key ?? ""] = item;
+			items[key] = item;
 		}
 
 		public override string ToString()
@@ -143,23 +122,12 @@ namespace SimpleJSON
 
 		public override JSONNode this[int index]
 		{
-			get { return index >= 0 && index < items.Count ? items[index] : new JSONLazy(this, null); }
-			set
-			{
-				if (index >= 0 && index < items.Count)
-				{
-					items[index] = value;
-				}
-				else
-				{
-					items.Add(value);
-				}
-			}
+			get { return index >= 0 && index < items.Count ? items[index] : new JSONLazy(null, null); }
 		}
 
 		public override int Count { get { return items.Count; } }
 
-		public override void Add(string key, JSONNode item)
+		public void Add(JSONNode item)
 		{
 			items.Add(item);
 		}
@@ -181,25 +149,9 @@ namespace SimpleJSON
 			this.raw = raw;
 		}
 
-		public JSONData(int value)
-		{
-			AsInt = value;
-		}
-
-		public JSONData(float value)
-		{
-			AsFloat = value;
-		}
-
-		public JSONData(bool value)
-		{
-			AsBool = value;
-		}
-
 		public override string Value
 		{
 			get { return value; }
-			set { this.value = value; raw = false; }
 		}
 
 		protected override void SetRaw(string raw)
@@ -214,58 +166,34 @@ namespace SimpleJSON
 		}
 	}
 
-	// A missing key or index: reads as null, and writing to it creates it in its parent.
+	// A missing key or index: reads as null; setting a number on a missing key of an object creates it there.
 	class JSONLazy : JSONNode
 	{
-		JSONNode parent;
+		JSONClass parent;
 		string key;
 
-		public JSONLazy(JSONNode parent, string key)
+		public JSONLazy(JSONClass parent, string key)
 		{
 			this.parent = parent;
 			this.key = key;
 		}
 
-		void Set(JSONNode node)
-		{
-			if (key == null)
-			{
-				parent.Add(node);
-			}
-			else
-			{
-				parent[key] = node;
-			}
-		}
-
 		public override JSONNode this[string k]
 		{
-			get { return new JSONLazy(this, k); }
-			set { Add(k, value); }
+			get { return new JSONLazy(null, null); }
 		}
 
 		public override JSONNode this[int index]
 		{
-			get { return new JSONLazy(this, null); }
-			set { Add(value); }
-		}
-
-		public override void Add(string k, JSONNode item)
-		{
-			JSONNode n = k == null ? new JSONArray() : new JSONClass();
-			n.Add(k, item);
-			Set(n);
-		}
-
-		public override string Value
-		{
-			get { return ""; }
-			set { Set(new JSONData(value)); }
+			get { return new JSONLazy(null, null); }
 		}
 
 		protected override void SetRaw(string raw)
 		{
-			Set(new JSONData(raw, true));
+			if (parent != null)
+			{
+				parent.Add(key, new JSONData(raw, true));
+			}
 		}
 
 		public override string ToString()

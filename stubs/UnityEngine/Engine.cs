@@ -20,7 +20,6 @@ namespace UnityEngine
 		internal static double clock;
 		internal static int frame;
 		static Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
-		internal static bool dirty;
 		static bool inStep;
 		static int pendingLevel = -1;
 
@@ -31,7 +30,6 @@ namespace UnityEngine
 			frame++;
 			Time.unscaledDeltaTime = dt;
 			Time.deltaTime = dt * Time.timeScale;
-			Time.time += Time.deltaTime;
 			clock += (double)dt * Time.timeScale;
 			int n = behaviours.Count;
 			for (int i = 0; i < n; i++)
@@ -46,7 +44,7 @@ namespace UnityEngine
 			for (int i = 0; i < n; i++)
 			{
 				MonoBehaviour b = behaviours[i];
-				if (b.live && b.started && b.info.update != null)
+				if (b.live && b.started)
 					Call(b.info.update, b);
 			}
 			n = coroutines.Count;
@@ -65,9 +63,6 @@ namespace UnityEngine
 					if (!v.target.destroyed)
 						Call(Find(v.target.GetType(), v.method), v.target);
 			}
-			if (dirty)
-				behaviours.RemoveAll(b => b.destroyed);
-			dirty = false;
 			Time.frameCount++;
 			inStep = false;
 			if (pendingLevel >= 0)
@@ -79,8 +74,9 @@ namespace UnityEngine
 		}
 
 		// Steps until that much game time has passed (real time while the game is paused)
-		public static void Run(float seconds, float dt = 0.05f)
+		public static void Run(float seconds)
 		{
+			const float dt = 0.05f;
 			double passed = 0;
 			while (passed < seconds - 1e-6)
 			{
@@ -107,14 +103,17 @@ namespace UnityEngine
 		public static void Focus(bool focus)
 		{
 			foreach (MonoBehaviour b in behaviours.ToArray())
-				if (!b.destroyed && b.gameObject.activeInHierarchy)
+				if (b.gameObject.activeInHierarchy)
 					Call(b.info.focus, b, focus);
 		}
 
+		// Unloads the scene (OnDestroy on what has awoken) and starts the clock again
 		public static void Reset()
 		{
-			foreach (MonoBehaviour b in behaviours)
+			foreach (MonoBehaviour b in behaviours.ToArray())
 			{
+				if (b.awoken)
+					Call(b.info.destroy, b);
 				b.destroyed = true;
 				b.live = false;
 			}
@@ -124,7 +123,6 @@ namespace UnityEngine
 			invokes.Clear();
 			prefabs.Clear();
 			Time.timeScale = 1f;
-			Time.time = 0f;
 			Time.deltaTime = 0f;
 			Time.unscaledDeltaTime = 0f;
 			Time.frameCount = 0;
@@ -180,26 +178,14 @@ namespace UnityEngine
 			}
 		}
 
-		internal sealed class Invocation
-		{
-			internal MonoBehaviour target;
-			internal string method;
-			internal double at;
-
-			internal Invocation(MonoBehaviour target, string method, double at)
-			{
-				this.target = target;
-				this.method = method;
-				this.at = at;
-			}
-		}
+		internal sealed record Invocation(MonoBehaviour target, string method, double at);
 
 		// What the engine finds by reflection on a component type, looked up once per type
 		internal sealed class Info
 		{
 			static Dictionary<Type, Info> infos = new Dictionary<Type, Info>();
 
-			internal MethodInfo awake, start, update, onEnable, onDisable, onDestroy, focus;
+			internal MethodInfo awake, start, update, onEnable, onDisable, destroy, focus;
 			internal List<FieldInfo> fields = new List<FieldInfo>();
 
 			internal static Info Of(Type type)
@@ -212,11 +198,11 @@ namespace UnityEngine
 				info.update = Lifecycle(type, "Update", 0);
 				info.onEnable = Lifecycle(type, "OnEnable", 0);
 				info.onDisable = Lifecycle(type, "OnDisable", 0);
-				info.onDestroy = Lifecycle(type, "OnDestroy", 0);
+				info.destroy = Lifecycle(type, "OnDestroy", 0);
 				info.focus = Lifecycle(type, "OnApplicationFocus", 1);
 				for (Type t = type; t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
 					foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-						if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(NonSerializedAttribute)) && !f.IsInitOnly && Serialized(f.FieldType))
+						if (f.IsPublic && !f.IsDefined(typeof(NonSerializedAttribute)) && !f.IsInitOnly && Serialized(f.FieldType))
 							info.fields.Add(f);
 				infos[type] = info;
 				return info;
@@ -247,7 +233,7 @@ namespace UnityEngine
 
 	public static class Time
 	{
-		public static float time { get; internal set; }
+		public static float time { get { return (float)EngineHost.clock; } }
 		public static float deltaTime { get; internal set; }
 		public static float unscaledDeltaTime { get; internal set; }
 		public static float timeScale { get; set; } = 1f;
@@ -298,10 +284,10 @@ namespace UnityEngine
 	public static class Resources
 	{
 		// A registered prefab, else a text file under Resources beside the program, else null
-		public static Object Load(string path)
+		public static T Load<T>(string path) where T : Object
 		{
 			if (EngineHost.prefabs.TryGetValue(path, out GameObject prefab))
-				return prefab;
+				return prefab as T;
 			string file = Path.Combine(AppContext.BaseDirectory, "Resources", path);
 			string dir = Path.GetDirectoryName(file);
 			if (!Directory.Exists(dir))
@@ -309,12 +295,7 @@ namespace UnityEngine
 			string[] found = Directory.GetFiles(dir, Path.GetFileName(file) + ".*");
 			if (found.Length == 0)
 				return null;
-			return new TextAsset(File.ReadAllText(found[0])) { name = Path.GetFileName(file) };
-		}
-
-		public static T Load<T>(string path) where T : Object
-		{
-			return Load(path) as T;
+			return new TextAsset(File.ReadAllText(found[0])) { name = Path.GetFileName(file) } as T;
 		}
 	}
 

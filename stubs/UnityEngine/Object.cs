@@ -12,12 +12,10 @@ namespace UnityEngine
 
 		public virtual string name { get { return objName; } set { objName = value; } }
 
-		// Clones a GameObject's hierarchy (or the one of a component, answering the cloned component)
+		// Clones a GameObject's hierarchy
 		public static Object Instantiate(Object original)
 		{
-			GameObject go = original as GameObject ?? (original as Component)?.gameObject;
-			if (go == null)
-				return (Object)original.MemberwiseClone();
+			GameObject go = (GameObject)original;
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>();
 			GameObject copy = Clone(go, null, map);
 			foreach (KeyValuePair<Object, Object> p in map)
@@ -26,7 +24,7 @@ namespace UnityEngine
 			copy.transform.localPosition = go.transform.position;
 			EngineHost.roots.Add(copy);
 			copy.Refresh();
-			return map[original];
+			return copy;
 		}
 
 		static GameObject Clone(GameObject src, Transform parent, Dictionary<Object, Object> map)
@@ -76,37 +74,6 @@ namespace UnityEngine
 				return r;
 			}
 			return v;
-		}
-
-		public static void Destroy(Object obj)
-		{
-			if (obj is GameObject g)
-			{
-				g.transform.Unlink();
-				g.Walk(x => x.components.ForEach(Kill));
-			}
-			else if (obj is Component c && !(c is Transform))
-			{
-				c.gameObject.components.Remove(c);
-				Kill(c);
-			}
-		}
-
-		static void Kill(Component c)
-		{
-			if (!(c is Behaviour b) || b.destroyed)
-				return;
-			if (b.live)
-			{
-				b.live = false;
-				EngineHost.Call(b.info.onDisable, b);
-			}
-			if (b is MonoBehaviour m)
-				EngineHost.Stop(m);
-			if (b.awoken)
-				EngineHost.Call(b.info.onDestroy, b);
-			b.destroyed = true;
-			EngineHost.dirty = true;
 		}
 	}
 
@@ -237,8 +204,6 @@ namespace UnityEngine
 		public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
 
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-		public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
-		public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
 	}
 
 	public class Transform : Component
@@ -296,19 +261,6 @@ namespace UnityEngine
 		public Transform GetChild(int index)
 		{
 			return children[index];
-		}
-
-		// A descendant by its name path ("a/b")
-		public Transform Find(string path)
-		{
-			Transform t = this;
-			foreach (string part in path.Split('/'))
-			{
-				t = t.children.Find(c => c.name == part);
-				if (t == null)
-					return null;
-			}
-			return t;
 		}
 	}
 

@@ -154,10 +154,4 @@ namespace UnityEngine
 			this.seconds = seconds;
 		}
 	}
-
-	// Marks a non-public field that Instantiate copies
-	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class SerializeField : Attribute
-	{
-	}
 }

@@ -58,11 +58,6 @@ namespace ZallaDexLogin
 			get { return clock.AddSeconds(Time.time - clockAt); }
 		}
 
-		static GameServer()
-		{
-			SignIn();
-		}
-
 		// Signs in afresh: the whole state as the data file holds it
 		public static void SignIn()
 		{
@@ -80,7 +75,6 @@ namespace ZallaDexLogin
 			BuildList = data.builds;
 			Trophy = data.trophies;
 			Mail = data.mail;
-			ProfilePic = null;
 			missionIdx = 0;
 			LastMission = data.missions[0];
 			boards = new Dictionary<string, Ranking[]>();
@@ -203,9 +197,14 @@ namespace ZallaDexLogin
 		public static void currencyExchange(string from, string to, int pay, Action<string, string> callback)
 		{
 			ExchangeRate rate = Array.Find(ExchangeRate, r => r.from == from && r.to == to && r.pay == pay);
-			if (rate == null || playerStats[to] == null || !Pay(from, pay))
+			if (rate == null || playerStats[to] == null)
 			{
-				callback(rate == null || playerStats[to] == null ? "no such rate" : "not enough " + from, null);
+				callback("no such rate", null);
+				return;
+			}
+			if (!Pay(from, pay))
+			{
+				callback("not enough " + from, null);
 				return;
 			}
 			AddStat(to, rate.receive);
@@ -302,12 +301,12 @@ namespace ZallaDexLogin
 		// Builds the board from the others' scores and the player's own, best first
 		public static void retreiveLeaderboard(string key, Action<string, string> callback)
 		{
-			if (!data.boards.ContainsKey(key))
+			if (!data.boards.TryGetValue(key, out Dictionary<string, long> scores))
 			{
 				callback("no board " + key, null);
 				return;
 			}
-			List<Ranking> list = data.boards[key].Select(e => new Ranking { nick = e.Key, score = e.Value }).ToList();
+			List<Ranking> list = scores.Select(e => new Ranking { nick = e.Key, score = e.Value }).ToList();
 			list.Add(new Ranking { nick = MyNick(), score = readMyLongScore(key) });
 			Ranking[] board = list.OrderByDescending(r => r.score).ToArray();
 			for (int i = 0; i < board.Length; i++)
@@ -318,24 +317,24 @@ namespace ZallaDexLogin
 
 		public static Ranking[] readLeaderboardTop(string key)
 		{
-			return boards.ContainsKey(key) ? boards[key] : null;
+			return boards.GetValueOrDefault(key);
 		}
 
 		public static Ranking[] readLeaderboardFriends(string key)
 		{
-			return boards.ContainsKey(key) ? boards[key].Where(r => r.nick == MyNick() || data.friends.Contains(r.nick.Split('|')[0])).ToArray() : null;
+			return boards.GetValueOrDefault(key)?.Where(r => r.nick == MyNick() || data.friends.Contains(r.nick.Split('|')[0])).ToArray();
 		}
 
 		// The board around the player: five places either side
 		public static Ranking[] readLeaderboard(string key)
 		{
 			int my = readMyRank(key);
-			return boards.ContainsKey(key) ? boards[key].Where(r => Math.Abs(r.rank - my) <= 5).ToArray() : null;
+			return boards.GetValueOrDefault(key)?.Where(r => Math.Abs(r.rank - my) <= 5).ToArray();
 		}
 
 		public static int readMyRank(string key)
 		{
-			Ranking me = boards.ContainsKey(key) ? Array.Find(boards[key], r => r.nick == MyNick()) : null;
+			Ranking me = boards.GetValueOrDefault(key)?.FirstOrDefault(r => r.nick == MyNick());
 			return me == null ? 0 : me.rank;
 		}
 

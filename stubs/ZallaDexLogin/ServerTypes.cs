@@ -51,15 +51,14 @@ namespace ZallaDexLogin
 	public enum ItemAction { buy, use }
 	public enum BuildAction { upgrade, complete, collect }
 
+	// The action is always spend: only what is spent is kept
 	public class StatsQuery
 	{
-		public StatsAction action;
 		public string key;
 		public int amount;
 
 		public StatsQuery(StatsAction action, string key, int amount)
 		{
-			this.action = action;
 			this.key = key;
 			this.amount = amount;
 		}
@@ -79,22 +78,20 @@ namespace ZallaDexLogin
 		}
 	}
 
+	// The building is found by its id: the type and value the callers pass are not needed
 	public class BuildQuery
 	{
 		public BuildAction action;
-		public int id, value;
-		public string type;
+		public int id;
 
-		public BuildQuery(BuildAction action, int id, int value) : this(action, id, null, value)
-		{
-		}
-
-		public BuildQuery(BuildAction action, int id, string type, int value)
+		public BuildQuery(BuildAction action, int id, int value)
 		{
 			this.action = action;
 			this.id = id;
-			this.type = type;
-			this.value = value;
+		}
+
+		public BuildQuery(BuildAction action, int id, string type, int value) : this(action, id, value)
+		{
 		}
 	}
 }

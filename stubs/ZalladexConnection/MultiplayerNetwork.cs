@@ -10,7 +10,8 @@ namespace ZalladexConnection
 {
 	public class TcpFormPlain
 	{
-		public Dictionary<string, object> fields = new Dictionary<string, object>();
+		static readonly JsonSerializerOptions options = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+		Dictionary<string, object> fields = new Dictionary<string, object>();
 
 		public void AddField(string key, string value)
 		{
@@ -24,7 +25,7 @@ namespace ZalladexConnection
 
 		public override string ToString()
 		{
-			return JsonSerializer.Serialize(fields, new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping });
+			return JsonSerializer.Serialize(fields, options);
 		}
 	}
 
@@ -33,7 +34,6 @@ namespace ZalladexConnection
 		static MultiplayerNetwork single;
 		static GenericCallback<JSONClass> receiver;
 		public List<string> sent = new List<string>();
-		public int room;
 		int rooms;
 
 		public static MultiplayerNetwork instance
@@ -59,8 +59,7 @@ namespace ZalladexConnection
 			form.AddField("evnt", "join");
 			form.AddField("mode", mode);
 			Query(form);
-			room = ++rooms;
-			callback(room);
+			callback(++rooms);
 		}
 
 		public void QuickMsg(string evnt, string msg)
@@ -78,7 +77,6 @@ namespace ZalladexConnection
 
 		public void Disconnect()
 		{
-			room = 0;
 			receiver = null;
 		}
 	}

@@ -54,7 +54,7 @@ public class MjAI
 		{
 			if (c[f] == 0) continue;
 			int keep = 4 * (c[f] - 1);
-			if (f < 27) for (int d = -2; d <= 2; d++) if (d != 0 && f % 9 + d >= 0 && f % 9 + d <= 8) keep += c[f + d] * (3 - Math.Abs(d));
+			for (int d = -2; d <= 2; d++) if (d != 0 && InSuit(f, d)) keep += c[f + d] * (3 - Math.Abs(d));
 			c[f]--;
 			int sh = Shanten(), acc = 0;
 			if (sh == 0)
@@ -174,7 +174,7 @@ public class MjAI
 		int[] s = shape[k];
 		int last = s[s.Length - 1];
 		if (last == 0) return c[f] >= s.Length;
-		if (f >= 27 || f % 9 + last > 8) return false;
+		if (!InSuit(f, last)) return false;
 		foreach (int o in s) if (c[f + o] == 0) return false;
 		return true;
 	}
@@ -186,11 +186,16 @@ public class MjAI
 		else stack.RemoveAt(stack.Count - 1);
 	}
 
+	// f + d is a face of f's suit (honours make no runs)
+	static bool InSuit(int f, int d)
+	{
+		return f < 27 && f % 9 + d >= 0 && f % 9 + d <= 8;
+	}
+
 	bool Near(int f)
 	{
 		if (c[f] > 0) return true;
-		if (f >= 27) return false;
-		for (int d = -2; d <= 2; d++) if (f % 9 + d >= 0 && f % 9 + d <= 8 && c[f + d] > 0) return true;
+		for (int d = -2; d <= 2; d++) if (InSuit(f, d) && c[f + d] > 0) return true;
 		return false;
 	}
 
@@ -249,12 +254,11 @@ public class MjAI
 	// Tiles short of a win (-1 = a win), from the per-suit tables
 	int Shanten()
 	{
-		int[] acc = new int[12];
-		for (int i = 1; i < 12; i++) acc[i] = -1;
+		int[] acc = GoUtil.Populate(new int[12], -1);
+		acc[0] = 0;
 		for (int g = 0; g < 4; g++)
 		{
-			int[] tb = Table(c.Skip(g * 9).Take(g < 3 ? 9 : 7).ToArray(), g < 3), m = new int[12];
-			for (int i = 0; i < 12; i++) m[i] = -1;
+			int[] tb = Table(c.Skip(g * 9).Take(g < 3 ? 9 : 7).ToArray(), g < 3), m = GoUtil.Populate(new int[12], -1);
 			for (int a = 0; a < 12; a++)
 				for (int b = 0; b < 12; b++)
 				{
@@ -280,8 +284,8 @@ public class MjAI
 		key = key * 2 + (runs ? 1 : 0);
 		int[] res;
 		if (memo.TryGetValue(key, out res)) return res;
-		res = new int[12];
-		for (int j = 1; j < 12; j++) res[j] = -1;
+		res = GoUtil.Populate(new int[12], -1);
+		res[0] = 0;
 		for (int j = 0; j < 7 && i >= 0; j++)
 		{
 			int[] s = shape[j < 3 ? j : j - 1];
@@ -303,11 +307,9 @@ public class MjAI
 	// The groups of a best decomposition (Search), unused tiles as singles
 	List<MjTile[]> BestGroups()
 	{
-		int r = 0;
-		foreach (int x in c) r += x;
 		bestScore = -1;
 		stack.Clear();
-		Search(0, 0, 0, 0, r);
+		Search(0, 0, 0, 0, n);
 		return Groups(best);
 	}
 

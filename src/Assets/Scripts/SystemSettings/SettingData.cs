@@ -27,7 +27,6 @@ namespace SystemSettings
 		public int sensitivity
 		{
 			get { return PlayerPrefs.HasKey("sensitivity") ? PlayerPrefs.GetInt("sensitivity") : 3; }
-			set { PlayerPrefs.SetInt("sensitivity", value); }
 		}
 	}
 }

@@ -5,11 +5,8 @@ namespace TextLocalization
 	// A label showing the string of a key
 	public class LocalizedLabel : MonoBehaviour
 	{
-		public string key;
-
-		public void changeText(string newKey)
+		public void changeText(string key)
 		{
-			key = newKey;
 			GetComponent<UILabel>().text = Language.text(key);
 		}
 	}

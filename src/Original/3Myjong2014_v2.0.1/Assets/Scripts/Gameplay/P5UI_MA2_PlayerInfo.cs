@@ -1,5 +1,3 @@
-using UnityEngine;
-
 // The in-game player panel: name, round, coins
 public class P5UI_MA2_PlayerInfo : MBehaviour
 {
