@@ -12,7 +12,7 @@ public class P5UI_MA2_PlayerInfo : MBehaviour
 		turnLabel.text = turnString;
 		coinLabel.text = coins;
 		SetActive(true);
-		// the panel fades in at the first hand of a session
+		// the panel fades in at the first hand after entering the table
 		if (firstRound)
 			NguiUtil.FadeIn(back, 1);
 	}
