@@ -13,7 +13,7 @@ public static class Program
 		string line;
 		while ((line = Console.ReadLine()) != null)
 		{
-			line = line.Trim();
+			line = line.Split(" #")[0].Trim();
 			int space = line.IndexOf(' ');
 			string command = space < 0 ? line : line.Substring(0, space);
 			string arg = space < 0 ? "" : line.Substring(space + 1).Trim();

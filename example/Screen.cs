@@ -49,7 +49,7 @@ public static class Screen
 	public static bool Tap(string path)
 	{
 		GameObject go = Find(path);
-		if (go == null || !go.activeInHierarchy)
+		if (go == null || !go.activeInHierarchy || go.GetComponent<Collider>()?.enabled == false)
 			return false;
 		EngineHost.Step(0f);
 		EngineHost.touchCount = 1;

@@ -1,6 +1,6 @@
 // Stand-in for the multiplayer game server's connection (ZalladexConnection): joining answers a room id, what
-// the client sends is kept as JSON text in `sent`, and the events the host feeds in reach the registered
-// receiver. The server's own game logic is not rebuilt.
+// the client sends is kept as JSON text in `sent` and printed as `sent: JSON`, and the events the host feeds in
+// reach the registered receiver. The server's own game logic is not rebuilt.
 using System.Collections.Generic;
 using System.Text.Encodings.Web;
 using System.Text.Json;
@@ -73,6 +73,7 @@ namespace ZalladexConnection
 		public void Query(TcpFormPlain form)
 		{
 			sent.Add(form.ToString());
+			System.Console.WriteLine("sent: " + sent[sent.Count - 1]);
 		}
 
 		public void Disconnect()
