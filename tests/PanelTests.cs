@@ -250,6 +250,15 @@ public class PanelTests
 			Assert.Equal(("100/200", "Lv1", "20+180", "Lv2"), (Text("GoldBox/NowGold"), Text("GoldBox/NowLevel"), Text("GoldBox/NextGold"), Text("GoldBox/NextLevel")));
 			Assert.Equal(5, FullCoins("GoldBox"));
 			Assert.Equal("開通VIP", Text("GoldBox/Vip/Label"));
+			// reopened after the bank's collect and upgrade: the bank as it is now
+			Screen.Tap("GoldBox/Close");
+			Screen.Tap("Lobby/Menu/Bank");
+			Screen.Tap("Bank/Collect");
+			Confirm("Bank/Upgrade", "2,000 金幣");
+			Screen.Tap("Bank/Close");
+			Screen.Tap("Lobby/Menu/GoldBox");
+			Assert.Equal(("0/2000", "Lv2", "200+300", "Lv3"), (Text("GoldBox/NowGold"), Text("GoldBox/NowLevel"), Text("GoldBox/NextGold"), Text("GoldBox/NextLevel")));
+			Assert.Equal(0, FullCoins("GoldBox"));
 			Screen.Tap("GoldBox/Collect");
 			Screen.Tap("Lobby/Menu/Upgrade");
 			Assert.Equal(("ICNIT001", "數量：10"), (Pic("Upgrade/Icon"), Text("Upgrade/Message")));

@@ -26,11 +26,16 @@ public class P5UI_211_GoldBox : MonoBehaviour
         UIEventListener.Get(m_VipButton).onClick = OnVipClick;
         UIEventListener.Get(m_CollectButton).onClick = OnCollectClick;
         UIEventListener.Get(m_UpgradeButton).onClick = OnUpgradeClick;
+        SetVipButtonText(false);
+    }
+
+    // The coin bank as it is now, each time the box opens
+    void OnEnable()
+    {
         BuildInfo t_bank = GameServer.BuildList[0];
         int t_gold = MjBank.productionAt(t_bank.rank);
-        SetNowInfo(t_gold * System.Math.Min(10, (int)((GameServer.ServerTime - t_bank.cooldown).TotalSeconds / 2160)), t_gold * 10, t_bank.rank, TextLocalization.Language.text("prodRate"));
+        SetNowInfo(t_gold * MjBank.FullSlots(), t_gold * 10, t_bank.rank, TextLocalization.Language.text("prodRate"));
         SetNextInfo(t_gold, MjBank.productionAt(t_bank.rank + 1) - t_gold, t_bank.rank + 1, TextLocalization.Language.text("prodRateNext"));
-        SetVipButtonText(false);
     }
 
     public void SetVipButtonText(bool i_IsBuy)

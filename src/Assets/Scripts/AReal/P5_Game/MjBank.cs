@@ -17,7 +17,7 @@ public class MjBank : MonoBehaviour {
     private void OnEnable() {
         Debug.Log("if build list is null?" + GameServer.BuildList.Length);
         lvLabel.text = "Lv" + GameServer.BuildList[0].rank;
-        SetCoinSprite((int)((GameServer.ServerTime - GameServer.BuildList[0].cooldown).TotalSeconds / 2160));
+        SetCoinSprite(FullSlots());
 
         StringBuilder sb = new StringBuilder();
         sb.Append(TextLocalization.Language.text("prodRate")).Append("\n");
@@ -83,6 +83,11 @@ public class MjBank : MonoBehaviour {
     {
         int idx = GetBrIDX(GameServer.BuildList[0].rank + 1);
         return new ItemCost(((string)GameServer.BuildReq["array"][idx]["currency"] == "gem" ? InGameCurrency.gem : InGameCurrency.coin), GameServer.BuildReq["array"][idx]["price"].AsInt);
+    }
+
+    // The slots filled since the last collect: one every 2160 s, at most 10
+    public static int FullSlots() {
+        return System.Math.Min(10, (int)((GameServer.ServerTime - GameServer.BuildList[0].cooldown).TotalSeconds / 2160));
     }
 
     public static int productionAt(int rank) {
