@@ -106,7 +106,7 @@ public class GameTests
 		MjGameControl.coinUp = null;
 		MjScoring sc = Gc.scoring;
 		bool stayed = false, passed = false;
-		for (int hand = 0; hand < 12 && !(stayed && passed); hand++)
+		for (int hand = 0; hand < 40 && !(stayed && passed); hand++)
 		{
 			int coin = MjSave.instance.coin, served = GameServer.playerStats["coin"].AsInt, games = GameServer.playerStats["wgame"].AsInt;
 			int east = MjGameControl.east, chain = MjGameControl.chain, game = MjGameControl.game;
@@ -133,6 +133,7 @@ public class GameTests
 			Assert.Equal(stays ? game : (game + 1) % 4, MjGameControl.game);
 			Assert.True(Gc.players[MjGameControl.east].eastSprite.activeSelf);
 		}
+		Assert.True(stayed && passed);
 
 		// Quit: back in the lobby, its coins and level as the account holds them
 		PlayToScoring();

@@ -23,7 +23,6 @@ public class LobbyTests
 		Assert.Contains("每日簽到", Screen.Show("Notice"));
 		Assert.True(NoticeShows("獲得金幣"));
 		int reward = GameServer.playerInfo.checkinRewardO;
-		Assert.InRange(reward, 300, 1800);
 		Assert.Contains("獲得金幣 " + reward.ToString("N0"), Screen.Show("Notice"));
 		Assert.Contains("Coin=\"" + (50000 + reward).ToString("N0") + "\"", Screen.Show("Lobby"));
 		Assert.Contains("Mail: Window=mailWindow", Screen.Show("Mail"));

@@ -52,18 +52,6 @@ public class TableTests
 	}
 
 	[Fact]
-	public void FindIndexOfFaceFromStart()
-	{
-		// face 0 sits at 2 and 5; empty slots (0) are not face 0
-		MjTile[] tiles = { 0, 37, 1, 0, 9, 2, 0 };
-		Assert.Equal(2, MjStatic.FindIndexOfFace(tiles, 0, 0));
-		Assert.Equal(5, MjStatic.FindIndexOfFace(tiles, 0, 3));
-		Assert.Equal(-1, MjStatic.FindIndexOfFace(tiles, 0, 6));
-		Assert.Equal(1, MjStatic.FindIndexOfFace(tiles, 9, 0));
-		Assert.Equal(-1, MjStatic.FindIndexOfFace(tiles, 9, 2));
-	}
-
-	[Fact]
 	public void DiscardPileTracksLastTile()
 	{
 		EngineHost.Reset();

@@ -1,10 +1,7 @@
-// Stand-in for the device's back-button quit dialog: keeps whether it is switched on.
+// Stand-in for the device's back-button quit dialog: there is no back button here, so switching it on does nothing.
 public static class AndroidQuitDialog
 {
-	public static bool active;
-
 	public static void SetActive(bool on)
 	{
-		active = on;
 	}
 }

@@ -35,16 +35,16 @@ namespace UnityEngine
 			for (int i = 0; i < n; i++)
 			{
 				MonoBehaviour b = behaviours[i];
-				if (b.live && !b.started)
+				if (b.live && !b.startCalled)
 				{
-					b.started = true;
+					b.startCalled = true;
 					Call(b.info.start, b);
 				}
 			}
 			for (int i = 0; i < n; i++)
 			{
 				MonoBehaviour b = behaviours[i];
-				if (b.live && b.started)
+				if (b.live && b.startCalled)
 					Call(b.info.update, b);
 			}
 			n = coroutines.Count;

@@ -266,7 +266,7 @@ namespace UnityEngine
 
 	public class Behaviour : Component
 	{
-		internal bool on = true, awoken, live, started, destroyed;
+		internal bool on = true, awoken, live, startCalled, destroyed;
 
 		public bool enabled
 		{

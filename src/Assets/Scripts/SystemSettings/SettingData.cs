@@ -15,12 +15,6 @@ namespace SystemSettings
 		public string language
 		{
 			get { return PlayerPrefs.HasKey("language") ? PlayerPrefs.GetString("language") : "tw"; }
-			set
-			{
-				PlayerPrefs.SetString("language", value);
-				if (onLanguageUpdate != null)
-					onLanguageUpdate();
-			}
 		}
 
 		// Game speed 1..5 (see MjSave.SetGameSpeed)
