@@ -72,8 +72,9 @@ namespace ZalladexConnection
 
 		public void Query(TcpFormPlain form)
 		{
-			sent.Add(form.ToString());
-			System.Console.WriteLine("sent: " + sent[sent.Count - 1]);
+			string text = form.ToString();
+			sent.Add(text);
+			System.Console.WriteLine("sent: " + text);
 		}
 
 		public void Disconnect()
