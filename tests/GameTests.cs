@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using SimpleJSON;
 using UnityEngine;
@@ -96,6 +97,18 @@ public class GameTests
 		me.auto = true;
 		PlayToScoring();
 		Assert.True(Gc.scoring.hand.activeSelf || MjGameControl.isPoolEmpty && Gc.scoring.textList.textLabel.text == "流局");
+
+		// the opponents are named from the level board around us; made up when it is empty or holds only us
+		Assert.All(MjGameControl.playerNames.Skip(1), n => Assert.Contains(n, new[] { "Lin", "Chen", "Mei", "Wu" }));
+		foreach (Ranking[] board in new[] { new Ranking[0], new[] { new Ranking { rank = 1, nick = "Player|TLE00001" } } })
+		{
+			Fresh.Scene();
+			EngineHost.Run(6f);
+			((Dictionary<string, Ranking[]>)typeof(GameServer).GetField("boards", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))["playerLvl"] = board;
+			Assert.True(Screen.Tap("Lobby/Menu/Hall"));
+			Assert.True(Screen.Tap("Hall/Stage0"));
+			Assert.All(MjGameControl.playerNames.Skip(1), n => Assert.StartsWith("MjPlayer", n));
+		}
 	}
 
 	[Fact]
@@ -208,11 +221,13 @@ public class GameTests
 			{ -1, -1, 0, 0, 0 } };
 		for (int i = 0; i < cases.GetLength(0); i++)
 		{
-			int coin = MjSave.instance.coin, served = GameServer.playerStats["coin"].AsInt;
+			int coin = MjSave.instance.coin, served = GameServer.playerStats["coin"].AsInt, wins = MjSave.instance.win;
 			MjGameControl.east = cases[i, 2];
 			sc.Setup(cases[i, 0], cases[i, 1], cases[i, 2], 0, cases[i, 0] < 0 ? null : new[] { cases[i, 3], 0, 0, 0, 0, 0 });
 			Assert.Equal(coin + cases[i, 4], MjSave.instance.coin);
 			Assert.Equal(served + cases[i, 4], GameServer.playerStats["coin"].AsInt);
+			// only our own win is counted
+			Assert.Equal(wins + (cases[i, 0] == 0 ? 1 : 0), MjSave.instance.win);
 		}
 
 		// a report the server does not take pays nothing and offers a resend, which pays once it goes through

@@ -157,7 +157,7 @@ public class PanelTests
 		Assert.Equal(("5", "3"), (Text("Rank/CompareValue"), Text("Rank/MyRank")));
 		Assert.Equal("我的成績", Text("Rank/CompareTitle"));
 		Screen.Tap("Rank/Tabs/Weekly");
-		Assert.Equal(("Chen", "26,000", "8000"), (Text("Rank/List/Row0/Name"), Text("Rank/List/Row0/Value"), Text("Rank/CompareValue")));
+		Assert.Equal(("Chen", "26,000", "8,000"), (Text("Rank/List/Row0/Name"), Text("Rank/List/Row0/Value"), Text("Rank/CompareValue")));
 
 		// around me on the coin board: five places either side of the 8th
 		Screen.Tap("Rank/Tabs/Coin");

@@ -45,6 +45,8 @@ public class P5UI_220_Rank : MonoBehaviour , IRadioSwitch
 	}
 	public RankType1				m_NowRankType1	= RankType1.World;
 	public RankType2				m_NowRankType2	= RankType2.Gold;
+	RankType1						m_LastRankType1;
+	RankType2						m_LastRankType2;
 	public RankItem[]				m_ItemList;
 	public UIPanel					m_ScrollPanel;
 	public int						m_Start;
@@ -111,12 +113,12 @@ public class P5UI_220_Rank : MonoBehaviour , IRadioSwitch
 		if( m_NowRankType2 == RankType2.Weekly )
 		{
 			m_CompareTitle.GetComponent<TextLocalization.LocalizedLabel>().changeText( "22002" );
-			m_CompareValue.text	= ZallaDexLogin.GameServer.readMyLongScore( "week" ).ToString();
+			m_CompareValue.text	= StringFunction.MjCoinString( ZallaDexLogin.GameServer.readMyLongScore( "week" ) );
 		}
 		if( m_NowRankType2 == RankType2.LastWeek )
 		{
 			m_CompareTitle.GetComponent<TextLocalization.LocalizedLabel>().changeText( "22002" );
-			m_CompareValue.text	= ZallaDexLogin.GameServer.readMyLongScore( "lweek" ).ToString();
+			m_CompareValue.text	= StringFunction.MjCoinString( ZallaDexLogin.GameServer.readMyLongScore( "lweek" ) );
 		}
 		if( m_NowRankType2 == RankType2.WWin )
 		{
@@ -268,6 +270,8 @@ public class P5UI_220_Rank : MonoBehaviour , IRadioSwitch
 
 		if( next2 != m_NowRankType2 )
 		{
+			m_LastRankType1	= m_NowRankType1;
+			m_LastRankType2	= m_NowRankType2;
 			m_NowRankType1	= next1;
 			m_NowRankType2	= next2;
 			Loading.Show();
@@ -317,6 +321,9 @@ public class P5UI_220_Rank : MonoBehaviour , IRadioSwitch
 		Loading.Hide();
 		if( error != null )
 		{
+			// the list still shows the last board: back to its tabs, so the new one can be asked again
+			m_NowRankType1	= m_LastRankType1;
+			m_NowRankType2	= m_LastRankType2;
 			return;
 		}
 		ResetDataList();

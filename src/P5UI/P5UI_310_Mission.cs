@@ -76,6 +76,8 @@ public class P5UI_310_Mission : MonoBehaviour
 	void OnMissionLoaded( string error , string message )
 	{
 		Loading.Hide();
+		// the panel stays open: OnEnable refreshes it and raises the button once more
+		myButton.depth--;
 		OnEnable();
 	}
 }

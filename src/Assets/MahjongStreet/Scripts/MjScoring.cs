@@ -204,7 +204,10 @@ public class MjScoring : MBehaviour {
 			{
 				MjSave.instance.topCoin = MjSave.instance.coin;
 			}
-			MjSave.instance.win ++;
+			if(this.winner == 0)
+			{
+				MjSave.instance.win ++;
+			}
 
 			int playCount = 1;
 			if(PlayerPrefs.HasKey("playCount"))
@@ -298,6 +301,10 @@ public class MjScoring : MBehaviour {
 
 	void OnTrophyCollected(string error,string message)
 	{
+		if(error != null)
+		{
+			return;
+		}
 		TextEffect.Notice(Language.text(new string[]{"getItem",message}));
 	}
 	void OnConfirmResend(bool confirm)
@@ -692,12 +699,12 @@ public class MjScoring : MBehaviour {
 
 		int tScore = point*this.pointScore + this.baseScore;
 		int scoreGain =  GoUtil.HasBit(win[0],19) ? tScore*3 : tScore;
+		if(GoUtil.HasBit(win[0],19) && winner != MjGameControl.east || loser == MjGameControl.east)
+			scoreGain += (1+MjGameControl.chain*2)*this.pointScore;
 		if(winner == 0 && MjGameControl.coinUp != null)
 		{
 			scoreGain = (int)(scoreGain*multiplier[MjGameControl.coinUp]);
 		}
-		if(GoUtil.HasBit(win[0],19) && winner != MjGameControl.east || loser == MjGameControl.east)
-			scoreGain += (1+MjGameControl.chain*2)*this.pointScore;
 		nametags[0].Setup(MjGameControl.playerNames[winner],StringFunction.MjStringChange(scoreGain),(4+winner-east)%4,true);
 		if(GoUtil.HasBit(win[0],19))
 		{

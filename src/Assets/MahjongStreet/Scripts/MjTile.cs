@@ -38,10 +38,11 @@ public struct MjTile : IComparable<MjTile>, IEquatable<MjTile>
 	// 0 characters, 1 circles, 2 bamboos, 3 honours, 4 flowers
 	public int suit
 	{
-		get { return id > 0 ? face / 9 : -1; }
+		get { return id > 0 ? (isFlower ? 4 : face / 9) : -1; }
 	}
 
 	public bool isFlower { get { return id > 136; } }
+	// Any honour, dragons too: the hand's wind calls, sounds and chow check take faces 27-33
 	public bool isWind { get { return face >= 27 && face <= 33; } }
 	public bool isCharacter { get { return suit == 0; } }
 	public bool isCircle { get { return suit == 1; } }

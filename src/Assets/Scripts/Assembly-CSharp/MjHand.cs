@@ -376,7 +376,7 @@ public class MjHand : MBehaviour {
 					chTile.Add(-1);
 				}
 				System.Random rnd = new System.Random();
-				chTile.OrderBy(x => rnd.Next());
+				chTile = chTile.OrderBy(x => rnd.Next()).ToList();
 			}
 		}
 
@@ -1051,11 +1051,13 @@ public class MjHand : MBehaviour {
 			
 			for(int i=0; i<ai.reachDiscard.Count; i++) {
 				if(kongs.Count > 0) {
+					bool kongFace = false;
 					for(int j=0; j<kongs.Count; j++) {
 						if(kongs[j].face == ai.reachDiscard[i].face) {
-							continue;
+							kongFace = true;
 						}
 					}
+					if(kongFace) continue;
 				}
 				bonus += 2;
 				break;

@@ -456,7 +456,7 @@ public class MjGameControl : MBehaviour
 
     playerNames[0] = MjSave.instance.playerName;
     Ranking[] rank = GameServer.readLeaderboard("playerLvl");
-    if (rank != null)
+    if (rank != null && System.Array.Exists(rank, r => r.nick.Split(new char[]{'|'})[0] != MjSave.instance.playerName))
     {
       for(int i = 1; i < 4; ++i)
       {
