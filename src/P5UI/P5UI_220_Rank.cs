@@ -10,24 +10,24 @@ public struct RankData
 
 	public static RankData[] Parse( ZallaDexLogin.Ranking[] input , bool isCoin = false )
 	{
-		RankData[] Return = new RankData[input.Length];
-		for( int i = 0 ; i < Return.Length ; i++ )
+		RankData[] result = new RankData[input.Length];
+		for( int i = 0 ; i < result.Length ; i++ )
 		{
-			Return[i].Rank			= input[i].rank;
-			Return[i].Head			= null;
+			result[i].Rank			= input[i].rank;
+			result[i].Head			= null;
 			string[] temp			= input[i].nick.Split('|');
-			Return[i].PlayerName		= temp[0];
+			result[i].PlayerName		= temp[0];
 			if( temp.Length > 1 )
 			{
-				Return[i].TitleID	= temp[1];
+				result[i].TitleID	= temp[1];
 			}
 			else
 			{
-				Return[i].TitleID	= "TLE00000";
+				result[i].TitleID	= "TLE00000";
 			}
-			Return[i].CompareValue	= isCoin ? StringFunction.MjCoinString( input[i].score ) : input[i].score.ToString();
+			result[i].CompareValue	= isCoin ? StringFunction.MjCoinString( input[i].score ) : input[i].score.ToString();
 		}
-		return Return;
+		return result;
 	}
 }
 

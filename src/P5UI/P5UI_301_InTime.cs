@@ -166,7 +166,7 @@ public class P5UI_301_InTime : MonoBehaviour
 		}
 	}
 
-	System.Collections.IEnumerator SetItemCetner( float i_Time , Transform i_Tran )
+	System.Collections.IEnumerator SetItemCenter( float i_Time , Transform i_Tran )
 	{
 		yield return new WaitForSeconds( i_Time );
 		m_ScrollCenter.CenterOn( i_Tran );

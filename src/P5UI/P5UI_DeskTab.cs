@@ -58,7 +58,7 @@ public class P5UI_DeskTab : MonoBehaviour
 			m_ItemList[i].Init();
 			UIEventListener.Get( m_ItemList[i].gameObject ).onClick			= OnItemClick;
 		}
-		StartCoroutine( SetItemCetner( 0.3f , m_ItemList[ m_NowSelectIndex ].transform ) );
+		StartCoroutine( SetItemCenter( 0.3f , m_ItemList[ m_NowSelectIndex ].transform ) );
 	}
 
 	void OnItemCenter( GameObject i_Go )
@@ -96,7 +96,7 @@ public class P5UI_DeskTab : MonoBehaviour
 		MjSave.save();
 	}
 
-	System.Collections.IEnumerator SetItemCetner( float i_Time , Transform i_Tran )
+	System.Collections.IEnumerator SetItemCenter( float i_Time , Transform i_Tran )
 	{
 		yield return new WaitForSeconds( i_Time );
 		m_ScrollCenter.CenterOn( i_Tran );

@@ -131,7 +131,7 @@ public class MjGameControl : MBehaviour
 	{
 	}
 
-  private int pl(int pos)
+  private int playerAt(int pos)
   {
     return (pos + east) % 4;
   }
@@ -556,8 +556,8 @@ public class MjGameControl : MBehaviour
   {
     for (int i = 0; i < 4; ++i)
     {
-      players[pl(i)].SetWind(i);
-      players[pl(i)].StartingHand(json["hand"][i]);
+      players[playerAt(i)].SetWind(i);
+      players[playerAt(i)].StartingHand(json["hand"][i]);
     }
     step = 2;
   }
@@ -713,7 +713,7 @@ public class MjGameControl : MBehaviour
           waitAction.Shutdown();
           players[0].discardTurn = false;
           HideButtons();
-          yield return players[pl(actionQueue[0]["player"].AsInt)].Throw((MjTile)actionQueue[0]["tile"].AsInt);
+          yield return players[playerAt(actionQueue[0]["player"].AsInt)].Throw((MjTile)actionQueue[0]["tile"].AsInt);
         }
         else if ((string)actionQueue[0]["evnt"] == "giveDiscard")
         {
@@ -725,7 +725,7 @@ public class MjGameControl : MBehaviour
         {
           waitAction.Shutdown();
           HideButtons();
-          yield return players[pl(actionQueue[0]["player"].AsInt)].Draw(actionQueue[0]["tile"]);
+          yield return players[playerAt(actionQueue[0]["player"].AsInt)].Draw(actionQueue[0]["tile"]);
         }
         else if ((string)actionQueue[0]["evnt"] == "giveMeld")
         {
@@ -737,12 +737,12 @@ public class MjGameControl : MBehaviour
         {
           waitAction.Shutdown();
           LastTile = (MjTile)actionQueue[0]["tile"].AsInt;
-          yield return players[pl(actionQueue[0]["player"].AsInt)].Meld(LastTile, actionQueue[0]["meld"].AsInt);
+          yield return players[playerAt(actionQueue[0]["player"].AsInt)].Meld(LastTile, actionQueue[0]["meld"].AsInt);
         }
         else if ((string)actionQueue[0]["evnt"] == "win")
         {
           waitAction.Shutdown();
-          players[pl(actionQueue[0]["player"].AsInt)].Win();
+          players[playerAt(actionQueue[0]["player"].AsInt)].Win();
         }
         else if ((string)actionQueue[0]["evnt"] == "giveReach")
         {
@@ -751,21 +751,21 @@ public class MjGameControl : MBehaviour
         }
         else if ((string)actionQueue[0]["evnt"] == "reach")
         {
-          players[pl(actionQueue[0]["player"].AsInt)].Reach();
+          players[playerAt(actionQueue[0]["player"].AsInt)].Reach();
         }
         else if ((string)actionQueue[0]["evnt"] == "drawKong")
         {
-          players[pl(actionQueue[0]["player"].AsInt)].DrawKong(actionQueue[0]["kong"].AsInt);
+          players[playerAt(actionQueue[0]["player"].AsInt)].DrawKong(actionQueue[0]["kong"].AsInt);
         }
         else if ((string)actionQueue[0]["evnt"] == "points")
         {
           waitAction.Shutdown();
           winner = actionQueue[0]["player"].AsInt;
           if(winner >= 0)
-            winner = pl(winner);
+            winner = playerAt(winner);
           loser = -1;
           if(actionQueue[0]["loser"] != null)
-            loser = pl(actionQueue[0]["loser"].AsInt);
+            loser = playerAt(actionQueue[0]["loser"].AsInt);
           if (actionQueue[0]["chain"] != null)
             chain = actionQueue[0]["chain"].AsInt;
 
@@ -1505,7 +1505,7 @@ public class MjGameControl : MBehaviour
 		
 		instance.shufflePool();
 		
-		List<MjTile> ReturnTiles = new List<MjTile>();
+		List<MjTile> returnTiles = new List<MjTile>();
 		
 		//store for drawpool index
 		int drawPoolIndex = 0;
@@ -1513,10 +1513,10 @@ public class MjGameControl : MBehaviour
 		for(int w=0; w < tileToChange.Count; w++)
 		{
 			for(;drawPool[drawPoolIndex] > 136;drawPoolIndex++) ;
-			ReturnTiles.Add((MjTile)drawPool[drawPoolIndex]);
+			returnTiles.Add((MjTile)drawPool[drawPoolIndex]);
 			drawPool.RemoveAt(drawPoolIndex);
 		}
-		return ReturnTiles;
+		return returnTiles;
 	}
 	
 	// Get the tile from top of the pool
@@ -1573,14 +1573,14 @@ public class MjGameControl : MBehaviour
 		if (drawPool.Count < 1) return (MjTile)0;
 		
 		int t = 0;
-		MjTile MjBox;
+		MjTile tile;
 		
 		for (int i = drawPool.Count - 1; i >= 0; i--) {
 
-      MjBox = (MjTile)drawPool[i];
+      tile = (MjTile)drawPool[i];
 
 			for (int j = 0; j < targets.Count; j++) {
-				if (MjBox.face == targets[j].face) {
+				if (tile.face == targets[j].face) {
 					t = i;
 					targets.RemoveAt(j);
 					found = true;
@@ -1593,11 +1593,11 @@ public class MjGameControl : MBehaviour
 		}
 
 		
-		MjBox = (MjTile)drawPool[t];
+		tile = (MjTile)drawPool[t];
 		drawPool.RemoveAt(t);
 		instance.tileLeftLabel.text = drawPool.Count.ToString();
 		instance.checkFastBGM();
-		return MjBox;
+		return tile;
 	}
 
   private void checkFastBGM()

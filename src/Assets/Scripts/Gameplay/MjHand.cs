@@ -12,7 +12,7 @@ using System.Linq;
 
 public class MjHand : MBehaviour {
 	public static float winTooMuch = 0f;
-	static bool robKingWin = false;
+	static bool robKongWin = false;
 
 	bool clicked = true;
 	static int round;
@@ -213,7 +213,7 @@ public class MjHand : MBehaviour {
 		started = false;
 		justDrawn = false;
 		afterKong = false;
-		robKingWin = false;
+		robKongWin = false;
 		turnOneReach = false;
 		reached = 0;
 		handStart = 0;
@@ -653,13 +653,13 @@ public class MjHand : MBehaviour {
 		}
 	}
 	
-	public Coroutine Draw (JSONNode newTile) {
-		return StartCoroutine(drawSeq(newTile));
+	public Coroutine Draw (JSONNode newTiles) {
+		return StartCoroutine(drawSeq(newTiles));
 	}
 	
-	IEnumerator drawSeq (JSONNode newTile) {
-		for(int i=0; i<newTile.Count; i++) {
-			tiles[16] = (MjTile) newTile[i].AsInt;
+	IEnumerator drawSeq (JSONNode newTiles) {
+		for(int i=0; i<newTiles.Count; i++) {
+			tiles[16] = (MjTile) newTiles[i].AsInt;
 			poolIdx = 16;
 			if(tiles[16] == 0) yield break;
 
@@ -783,14 +783,14 @@ public class MjHand : MBehaviour {
 	}
 	
 	void SortTile () {
-		MjTile[] uh = new MjTile[17-handStart];
+		MjTile[] sorted = new MjTile[17-handStart];
 		for(int i=handStart; i<17; i++) {
-			uh[i-handStart] = tiles[i];
+			sorted[i-handStart] = tiles[i];
 		}
-		Array.Sort(uh);
+		Array.Sort(sorted);
 		
 		for(int i=handStart; i<17; i++) {
-			tiles[i] = uh[i-handStart];
+			tiles[i] = sorted[i-handStart];
 			if(tiles[i] != 0) sprites[i].sprite[0].sprite = tiles[i].sprite;
 		}
 		
@@ -809,16 +809,16 @@ public class MjHand : MBehaviour {
 	// Cheat mode
 	//========================================
 
-	GenericTrigger GetTapTrigger (int wtf) {
+	GenericTrigger GetTapTrigger (int idx) {
 		if(seat > 0) return null;
 		return ()=>{
-			TapTile(wtf);
+			TapTile(idx);
 		};
 	}
 
-	GenericTrigger GetCheatPicker (int wtf) {
+	GenericTrigger GetCheatPicker (int idx) {
 		return ()=>{
-			PickTile(wtf);
+			PickTile(idx);
 		};
 	}
 	
@@ -1432,7 +1432,7 @@ public class MjHand : MBehaviour {
 				
 				tiles[idx] = 0;
 				sprites[idx].Release();
-				goto cheat;
+				goto drew;
 			}
 		}
 		
@@ -1482,7 +1482,7 @@ public class MjHand : MBehaviour {
 		sprites[last].Release();
 		handStart += 3;
 		
-		cheat:
+		drew:
 		AlignTile();
 		SortTile();
 	}
@@ -1514,7 +1514,7 @@ public class MjHand : MBehaviour {
 					MjDiscard.instance.DiscardInvis(kongs[kongs.Count-1]);
 					kongSprites[kongSprites.Count-1].Release();
 
-					robKingWin = true;
+					robKongWin = true;
 					MjGameControl.instance.players[robber].Win();
 					yield break;
 				} else if (robber == 0) {
@@ -1525,7 +1525,7 @@ public class MjHand : MBehaviour {
 					if(MjGameControl.instance.lastMeld == 0) {
 						MjDiscard.instance.RemoveLast();
 					} else {
-						robKingWin = true;
+						robKongWin = true;
 						kongSprites[kongSprites.Count-1].Release();
 						yield break;
 					}
@@ -1711,14 +1711,14 @@ public class MjHand : MBehaviour {
 			point[0] |= 32;
 		}
 		
-		int realKong = handStart/3 - kongShow.Count((x)=>{return !x;});
+		int exposedMelds = handStart/3 - kongShow.Count((x)=>{return !x;});
 		if(justDrawn)  {
 			point[0] |= 1<<(19);
 			if(afterKong) {
 				point[0] |= (1<<3);
 			}
 		}
-		if(realKong == 0) {
+		if(exposedMelds == 0) {
 			point[0] |= 0x100000;
 			if(justDrawn) {
 				point[0] |= 0x200000;
@@ -1730,7 +1730,7 @@ public class MjHand : MBehaviour {
 				point[5] |= 4;
 			}
 		} 
-		if(realKong == 5) {
+		if(exposedMelds == 5) {
 			if(justDrawn) {
 				point[0] |= 16;
 			} else {
@@ -1746,7 +1746,7 @@ public class MjHand : MBehaviour {
 			}
 		}
 		
-		if(robKingWin) {
+		if(robKongWin) {
 			point[0] |= 1<<22;
 		}
 		
@@ -1778,7 +1778,7 @@ public class MjHand : MBehaviour {
 		
 		int clearSuit = 0;
 		
-		int windCount = 0;
+		int concealedPongs = 0;
 		
 		int[] windLump = new int[7];
 		for(int i=0; i<handStart; i+=3) {
@@ -1801,14 +1801,14 @@ public class MjHand : MBehaviour {
 				if(aiSet[i].Length == 3) {
 					clearPair = true;
 					if (justDrawn || aiSet[i][0].face != tiles[16].face) {
-						windCount++;
+						concealedPongs++;
 					}
 				}
 			} else if (aiSet[i].Length == 3) {
 				if(aiSet[i][0].face == aiSet[i][1].face) {
 					clearPair = true;
 					if (justDrawn || aiSet[i][0].face != tiles[16].face) {
-						windCount++;
+						concealedPongs++;
 					}
 				} else {
 					clearSet = true;
@@ -1837,10 +1837,10 @@ public class MjHand : MBehaviour {
 		}
 
 		
-		windCount += kongShow.Count((x)=>{return !x;});
+		concealedPongs += kongShow.Count((x)=>{return !x;});
 		
 		int normalWind = windLump[0] + windLump[1] + windLump[2] + windLump[3];
-		int flowerWind = windLump[4] + windLump[5] + windLump[6];
+		int dragonWind = windLump[4] + windLump[5] + windLump[6];
 		
 		if(normalWind > 11) {
 			point[5] |= 8;
@@ -1848,13 +1848,13 @@ public class MjHand : MBehaviour {
 			point[4] |= 64;
 		}
 		
-		if(flowerWind > 8) {
+		if(dragonWind > 8) {
 			point[4] |= 128;
-		} else if (flowerWind == 8) {
+		} else if (dragonWind == 8) {
 			point[2] |= 8;
 		}
 		
-		switch(windCount) {
+		switch(concealedPongs) {
 			case 3:
 				point[1] |= 2;
 				break;

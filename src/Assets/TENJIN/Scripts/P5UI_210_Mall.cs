@@ -147,14 +147,14 @@ public class P5UI_210_Mall : MonoBehaviour
         UIEventListener.Get(m_BannerButton).onClick = OnBannerClick;
         for(int a=0; a<m_ItemList.Length; a++)
         {
-            UIEventListener.Get (m_ItemList [a].gameObject).onClick = OnIItemClick;
+            UIEventListener.Get (m_ItemList [a].gameObject).onClick = OnItemClick;
         }
 
         m_OptionList = new Dictionary<string, MallItemType>();
         RefreshList();
     }
 
-    void OnIItemClick(GameObject i_Go)
+    void OnItemClick(GameObject i_Go)
     {
         MallItem t_Item = i_Go.GetComponent<MallItem>();
         Debug.Log("Mall Item On Click , Key = " + t_Item.GetKey());
