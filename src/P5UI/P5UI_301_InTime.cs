@@ -29,12 +29,12 @@ public class P5UI_301_InTime : MonoBehaviour
 		stageInfo[0] = TextLocalization.Language.text( "specialstg" );
 
 		int estage = 0;
-		for (; estage<18 && (long)MjSave.instance.coin >= MjConfig.PointValue(estage + 1) * 50 && (int)MjSave.instance.win >= winRequired[estage]; estage++) ;
+		for (; estage<18 && MjSave.instance.coin >= MjConfig.PointValue(estage + 1) * 50 && MjSave.instance.win >= winRequired[estage]; estage++) ;
 
 		int eStagePoint = MjConfig.PointValue( estage );
 		this.estage = estage;
 		int estage5 = 0;
-		for (; estage5 < 38 && (long)MjSave.instance.coin >= MjConfig.PointValue(estage5 + 1) * 50; estage5++) ;
+		for (; estage5 < 38 && MjSave.instance.coin >= MjConfig.PointValue(estage5 + 1) * 50; estage5++) ;
 		
 		m_ItemList[0].Setup( stageInfo[4] , stageInfo[0] , null , eStagePoint , eStagePoint * 3 , TextLocalization.Language.text( "entercondition" ) , StringFunction.MjCoinString( eStagePoint * 50 ) + TextLocalization.Language.text( "coin" ) , "estage" , estage );
 		eStagePoint = MjConfig.PointValue(estage5);
@@ -72,8 +72,7 @@ public class P5UI_301_InTime : MonoBehaviour
 
 	public void SetBannerTexture( Texture i_Texture )
 	{
-		UITexture tunity		= m_BannerButton.GetComponent<UITexture>();
-		tunity.mainTexture		= i_Texture;
+		m_BannerButton.GetComponent<UITexture>().mainTexture		= i_Texture;
 	}
 
 	void OnBannerClick( GameObject i_Go )
@@ -122,8 +121,6 @@ public class P5UI_301_InTime : MonoBehaviour
 			MainHall.godMode = true;
 			int useStage		= item.stage;
 			this.estage = useStage;
-			int diff = 0;
-			int.TryParse(stageInfo[1], out diff);
 			MainHall.extraStage = useStage;
 			MainHall.eStageDiff = 19;
 			MainHall.xUp			= stageInfo[2];
@@ -138,8 +135,6 @@ public class P5UI_301_InTime : MonoBehaviour
 			MainHall.godMode = false;
 			int useStage		= item.stage;
 			this.estage = useStage;
-			int diff = 0;
-			int.TryParse(stageInfo[1], out diff);
 			MainHall.extraStage = useStage;
 			MainHall.eStageDiff = 19;
 			MainHall.xUp			= stageInfo[2];
@@ -154,8 +149,6 @@ public class P5UI_301_InTime : MonoBehaviour
 			MainHall.godMode = false;
 			int useStage		= item.stage;
 			this.estage = useStage;
-			int diff = 0;
-			int.TryParse(stageInfo[1], out diff);
 			MainHall.extraStage = useStage;
 			MainHall.eStageDiff = 19;
 			MainHall.xUp			= stageInfo[2];

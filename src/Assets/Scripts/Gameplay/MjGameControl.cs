@@ -276,8 +276,7 @@ public class MjGameControl : MBehaviour
       return;
     }
 
-    string bgmList = "game" + UnityEngine.Random.Range(0, 2);
-    MasterAudio.ChangePlaylistByName(bgmList, true);
+    MasterAudio.ChangePlaylistByName("game" + UnityEngine.Random.Range(0, 2), true);
 
     MjDiscard.instance.SetActive(false);
     GoUtil.SetActive(players, false);
@@ -319,8 +318,7 @@ public class MjGameControl : MBehaviour
       game = (game + 1) % 4;
     }
 
-    string bgmList = "game" + UnityEngine.Random.Range(0, 2);
-    MasterAudio.ChangePlaylistByName(bgmList, true);
+    MasterAudio.ChangePlaylistByName("game" + UnityEngine.Random.Range(0, 2), true);
 
     MjDiscard.instance.SetActive(false);
     GoUtil.SetActive(players, false);
@@ -451,8 +449,7 @@ public class MjGameControl : MBehaviour
     }
 
     //Setup AI voice
-    string bgmList = "game" + UnityEngine.Random.Range(0, 2);
-    MasterAudio.ChangePlaylistByName (bgmList, true);
+    MasterAudio.ChangePlaylistByName ("game" + UnityEngine.Random.Range(0, 2), true);
 
     playerNames[0] = MjSave.instance.playerName;
     Ranking[] rank = GameServer.readLeaderboard("playerLvl");
@@ -521,9 +518,9 @@ public class MjGameControl : MBehaviour
 
   void nick(JSONClass json)
   {
-    nameTags[pNames.Count].Setup((string)json["nick"], (4 + pNames.Count - east) % 4);
-    pNames.Add((string)json["nick"]);
-    nicks.Add(json["pid"].AsInt, (string)json["nick"]);
+    nameTags[pNames.Count].Setup(json["nick"], (4 + pNames.Count - east) % 4);
+    pNames.Add(json["nick"]);
+    nicks.Add(json["pid"].AsInt, json["nick"]);
   }
 
   void order(JSONClass json)
@@ -713,7 +710,7 @@ public class MjGameControl : MBehaviour
           waitAction.Shutdown();
           players[0].discardTurn = false;
           HideButtons();
-          yield return players[playerAt(actionQueue[0]["player"].AsInt)].Throw((MjTile)actionQueue[0]["tile"].AsInt);
+          yield return players[playerAt(actionQueue[0]["player"].AsInt)].Throw(actionQueue[0]["tile"].AsInt);
         }
         else if ((string)actionQueue[0]["evnt"] == "giveDiscard")
         {
@@ -729,14 +726,14 @@ public class MjGameControl : MBehaviour
         }
         else if ((string)actionQueue[0]["evnt"] == "giveMeld")
         {
-          LastTile = (MjTile)actionQueue[0]["tile"].AsInt;
+          LastTile = actionQueue[0]["tile"].AsInt;
           ShowMeld(actionQueue[0]["meld"].AsInt);
           waitAction.Setup(actionTime, DefaultMeld);
         }
         else if ((string)actionQueue[0]["evnt"] == "meld")
         {
           waitAction.Shutdown();
-          LastTile = (MjTile)actionQueue[0]["tile"].AsInt;
+          LastTile = actionQueue[0]["tile"].AsInt;
           yield return players[playerAt(actionQueue[0]["player"].AsInt)].Meld(LastTile, actionQueue[0]["meld"].AsInt);
         }
         else if ((string)actionQueue[0]["evnt"] == "win")
@@ -886,10 +883,10 @@ public class MjGameControl : MBehaviour
 			turn = turn + 1;
 		}
 		int[] meldable = new int[4];
-		MjTile lastDiscard = (MjTile)0;
+		MjTile lastDiscard = 0;
 		
 		while (true) {
-			if ((int)MjDiscard.LastTile > 0) {// If the game is still going
+			if (MjDiscard.LastTile > 0) {// If the game is still going
 				//判斷牌面能不能組合
         lastDiscard = MjDiscard.LastTile;
         for (int i = 0; i < 4; ++i) {
@@ -1046,7 +1043,7 @@ public class MjGameControl : MBehaviour
 			if (turn > 3)
 				turn = 0;
 			
-			if ((int)MjDiscard.LastTile == (int)lastDiscard)
+			if (MjDiscard.LastTile == lastDiscard)
 			{
 				if (turn > 0)
 				{
@@ -1314,7 +1311,7 @@ public class MjGameControl : MBehaviour
       gongFace = new List<MjTile>();
       for (int i = 0; i < kong.Count; ++i)
       {
-        gongFace.Add((MjTile)kong[i].AsInt);
+        gongFace.Add(kong[i].AsInt);
         Kong[i].SetupPong(meldButtonPosition[buttonCount + i], ((MjTile)kong[i].AsInt).sprite);
       }
       Kong[0].action = delegate { DrawKong(0); };
@@ -1462,13 +1459,13 @@ public class MjGameControl : MBehaviour
 	// Pass a tile the player cannot meld, or no tile at all
 	public static MjTile BadTile( MjHand player)
 	{
-		if (drawPool.Count < 1) return (MjTile)0;
+		if (drawPool.Count < 1) return 0;
 		
 		MjTile tile;
 		
 		if (drawPool.Count < 3) {
 			// The pool is too low to swap, pass a tile
-			tile = (MjTile)drawPool[0];
+			tile = drawPool[0];
 			drawPool.RemoveAt(0);
 			instance.tileLeftLabel.text = drawPool.Count.ToString();
       instance.checkFastBGM();
@@ -1476,7 +1473,7 @@ public class MjGameControl : MBehaviour
 		}
 		
 		for (int i = 0; i < 5; i++) {
-			if (player.MeldableCheck((MjTile)drawPool[0]) > 0) {
+			if (player.MeldableCheck(drawPool[0]) > 0) {
 				int swapIndex = UnityEngine.Random.Range(1, drawPool.Count);
 				int temp = drawPool[0];
 				
@@ -1487,7 +1484,7 @@ public class MjGameControl : MBehaviour
 			}
 		}
 		
-		tile = (MjTile)drawPool[0];
+		tile = drawPool[0];
 		drawPool.RemoveAt(0);
 		instance.tileLeftLabel.text = drawPool.Count.ToString();
 		
@@ -1500,7 +1497,7 @@ public class MjGameControl : MBehaviour
 	{
 		for(int i=0; i < tileToChange.Count; i++)
 		{
-			drawPool.Add((int)tileToChange[i]);
+			drawPool.Add(tileToChange[i]);
 		}
 		
 		instance.shufflePool();
@@ -1513,7 +1510,7 @@ public class MjGameControl : MBehaviour
 		for(int w=0; w < tileToChange.Count; w++)
 		{
 			for(;drawPool[drawPoolIndex] > 136;drawPoolIndex++) ;
-			returnTiles.Add((MjTile)drawPool[drawPoolIndex]);
+			returnTiles.Add(drawPool[drawPoolIndex]);
 			drawPool.RemoveAt(drawPoolIndex);
 		}
 		return returnTiles;
@@ -1522,9 +1519,9 @@ public class MjGameControl : MBehaviour
 	// Get the tile from top of the pool
 	public static MjTile TopTile {
 		get{
-			if (drawPool.Count < 1) return (MjTile)0;
+			if (drawPool.Count < 1) return 0;
 			
-			MjTile tile = (MjTile)drawPool[0];
+			MjTile tile = drawPool[0];
 			drawPool.RemoveAt(0);
 			instance.tileLeftLabel.text = drawPool.Count.ToString();
       instance.checkFastBGM();
@@ -1535,9 +1532,9 @@ public class MjGameControl : MBehaviour
 	//cut for bottom card
 	public static MjTile BottomTile {
 		get{
-			if (drawPool.Count < 1) return (MjTile)0;
+			if (drawPool.Count < 1) return 0;
 			
-			MjTile tile = (MjTile)drawPool[drawPool.Count - 1];
+			MjTile tile = drawPool[drawPool.Count - 1];
 			drawPool.RemoveAt(drawPool.Count - 1);
 			instance.tileLeftLabel.text = drawPool.Count.ToString();
       instance.checkFastBGM();
@@ -1547,7 +1544,7 @@ public class MjGameControl : MBehaviour
 	
 	public static MjTile CheatTile(int suit)
 	{
-		if (drawPool.Count < 1) return (MjTile)0;
+		if (drawPool.Count < 1) return 0;
 		
 		int t = 0;
     for (int i = drawPool.Count - 1; i >= 0; i--)
@@ -1559,7 +1556,7 @@ public class MjGameControl : MBehaviour
       }
     }
 		
-		MjTile tile = (MjTile)drawPool[t];
+		MjTile tile = drawPool[t];
     drawPool.RemoveAt(t);
     instance.tileLeftLabel.text = drawPool.Count.ToString();
     instance.checkFastBGM();
@@ -1570,14 +1567,14 @@ public class MjGameControl : MBehaviour
 	{
 		found = false;
 		
-		if (drawPool.Count < 1) return (MjTile)0;
+		if (drawPool.Count < 1) return 0;
 		
 		int t = 0;
 		MjTile tile;
 		
 		for (int i = drawPool.Count - 1; i >= 0; i--) {
 
-      tile = (MjTile)drawPool[i];
+      tile = drawPool[i];
 
 			for (int j = 0; j < targets.Count; j++) {
 				if (tile.face == targets[j].face) {
@@ -1593,7 +1590,7 @@ public class MjGameControl : MBehaviour
 		}
 
 		
-		tile = (MjTile)drawPool[t];
+		tile = drawPool[t];
 		drawPool.RemoveAt(t);
 		instance.tileLeftLabel.text = drawPool.Count.ToString();
 		instance.checkFastBGM();

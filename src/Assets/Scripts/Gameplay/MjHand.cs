@@ -268,7 +268,7 @@ public class MjHand : MBehaviour {
 		int row=0;
 		while(row<4) {
 			for (int i=row*4; i<row*4+4; i++) {
-				tiles[i] = (MjTile) fetchTile();
+				tiles[i] = fetchTile();
 				sprites[i] = StandTile.SetFace(tiles[i].sprite, transform, tilePos[i], GetTapTrigger(i));
 			}
 			MasterAudio.PlaySoundAndForget("tile");
@@ -278,7 +278,7 @@ public class MjHand : MBehaviour {
 
 		if(wind == 0) {
 			justDrawn = true;
-			tiles[16] = (MjTile) fetchTile();
+			tiles[16] = fetchTile();
 			sprites[16] = StandTile.SetFace(tiles[16].sprite, transform, tilePos[16], GetTapTrigger(16));
 			MasterAudio.PlaySoundAndForget("tile");
 		} else {
@@ -473,7 +473,7 @@ public class MjHand : MBehaviour {
 	public void GiveDiscardTurn () {
 		if(MjGameControl.GameMode != GameMode.SinglePlayer) {
 			if(reached == 2) {
-				MjGameControl.instance.SendThrow((int)tiles[16]);
+				MjGameControl.instance.SendThrow(tiles[16]);
 				discardTurn = false;
 			} else {
 				discardTurn = true;
@@ -632,7 +632,7 @@ public class MjHand : MBehaviour {
 				tiles[16] = MjGameControl.TopTile;
 			}
 			if(cheat > 0) {
-				tiles[16] = (MjTile) cheat;
+				tiles[16] = cheat;
 				cheat = 0;
 			}
 			
@@ -659,7 +659,7 @@ public class MjHand : MBehaviour {
 	
 	IEnumerator drawSeq (JSONNode newTiles) {
 		for(int i=0; i<newTiles.Count; i++) {
-			tiles[16] = (MjTile) newTiles[i].AsInt;
+			tiles[16] = newTiles[i].AsInt;
 			poolIdx = 16;
 			if(tiles[16] == 0) yield break;
 
@@ -753,7 +753,7 @@ public class MjHand : MBehaviour {
 		if(MjGameControl.GameMode != GameMode.SinglePlayer) {
 			for(int i=handStart; i<end; i++) {
 				if(tiles[i] == 0) {
-					tiles[i] = (MjTile) fetchTile();
+					tiles[i] = fetchTile();
 					poolIdx = i;
 					
 					if(tiles[i] == 0) return;
@@ -889,7 +889,7 @@ public class MjHand : MBehaviour {
 			StartCoroutine(discardSequence(idx));
 		} else {
 			discardTurn = false;
-			MjGameControl.instance.SendThrow((int)tiles[idx]);
+			MjGameControl.instance.SendThrow(tiles[idx]);
 		}
 	}
 
@@ -1038,7 +1038,7 @@ public class MjHand : MBehaviour {
 			for (int i=0; i<aiMeldPairs[0].Count; i++){
 				if(aiMeldPairs[0][i].Length == 4) {
 					gongList.Add(aiMeldPairs[0][i][0]);
-					return 4 + ((int)aiMeldPairs[0][i][0] << 4);
+					return 4 + (aiMeldPairs[0][i][0] << 4);
 				}
 			}
 			return 0;
@@ -1751,14 +1751,14 @@ public class MjHand : MBehaviour {
 		}
 		
 		if(!GoUtil.HasBit(point[4], 2) && !GoUtil.HasBit(point[4], 3)) {
-			if(flowers.Contains((MjTile)137) && flowers.Contains((MjTile)138) && flowers.Contains((MjTile)139) && flowers.Contains((MjTile)140)) {
+			if(flowers.Contains(137) && flowers.Contains(138) && flowers.Contains(139) && flowers.Contains(140)) {
 				point[1] |= 4;
-			} else if (flowers.Contains((MjTile)(137+wind))) {
+			} else if (flowers.Contains(137+wind)) {
 				point[0] |= (1 << (9+wind));
 			}
-			if(flowers.Contains((MjTile)141) && flowers.Contains((MjTile)142) && flowers.Contains((MjTile)143) && flowers.Contains((MjTile)144)) {
+			if(flowers.Contains(141) && flowers.Contains(142) && flowers.Contains(143) && flowers.Contains(144)) {
 				point[1] |= 4;
-			} else if (flowers.Contains((MjTile)(141+wind))) {
+			} else if (flowers.Contains(141+wind)) {
 				point[0] |= (1 << (13+wind));
 			}
 		}

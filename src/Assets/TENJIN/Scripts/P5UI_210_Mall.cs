@@ -255,8 +255,7 @@ public class P5UI_210_Mall : MonoBehaviour
 
     public void SetBannerTexture(Texture i_texture)
     {
-        UITexture t_Texture = m_BannerButton.GetComponent<UITexture>();
-        t_Texture.mainTexture = i_texture;
+        m_BannerButton.GetComponent<UITexture>().mainTexture = i_texture;
     }
     
     void OnBannerClick(GameObject i_Go)
@@ -269,8 +268,7 @@ public class P5UI_210_Mall : MonoBehaviour
         if (UIPopupList.current != null)
         {
             string key = UIPopupList.current.isLocalized ? Localization.Get(UIPopupList.current.value) : UIPopupList.current.value;
-            MallItemType t_Type = m_OptionList[key];
-            ResetDataList(t_Type);
+            ResetDataList(m_OptionList[key]);
             m_Start = 0;
             ResetItemList();
             m_ScrollPanel.transform.localPosition = new Vector3(-410f, 0f, 0f);

@@ -150,8 +150,7 @@ public class MjBank : MonoBehaviour {
             return;
         }
         OnEnable();
-        JSONNode response = JSONNode.Parse(message);
-        int reward = response["reward"].AsInt;
+        int reward = JSONNode.Parse(message)["reward"].AsInt;
         MjSave.earnCurrency(InGameCurrency.coin, reward);
         TextEffect.Notice(TextLocalization.Language.text("getCoin") + StringFunction.MjCoinString(reward));
         MjHUD.instance.UpdateLocalNotifications();
